@@ -1,0 +1,292 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data.SqlClient;
+
+
+namespace renveNia.CMS
+{
+    /// <summary>
+    /// 信息管理-信息添加
+    /// </summary>
+    public class admin_Info_InfoAdd : System.Web.UI.Page
+    {
+        protected HtmlHead Head1;
+        protected HtmlGenericControl pLocation;
+        protected HtmlTableCell pTitle;
+        protected DropDownList TitleColor;
+        protected HtmlTableRow IsDis3;
+        protected TextBox Title;
+        protected RequiredFieldValidator RequiredFieldValidator1;
+        protected RadioButton IsAudit1;
+        protected RadioButton IsAudit2;
+        protected HtmlTableRow IsDis2;
+        protected HtmlTableCell sASpecialID;
+        protected HtmlTableRow IsDis1;
+        protected TextBox SubTitle;
+        protected HtmlTableRow IsDis4;
+        protected FileUpload FileUpload1;
+        protected HtmlTableRow IsDis5;
+        protected TextBox Intro;
+        protected HtmlTableRow IsDis6;
+        protected FredCK.FCKeditorV2.FCKeditor Content;
+        protected HtmlTableRow IsDis7;
+        protected FileUpload FileUpload2;
+        protected HtmlTableRow IsDis8;
+        protected TextBox Author;
+        protected HtmlTableRow IsDis9;
+        protected TextBox CopyFrom;
+        protected HtmlTableRow IsDis10;
+        protected TextBox PubTime;
+        protected HtmlTableRow IsDis14;
+        protected TextBox Keywords;
+        protected HtmlTableRow IsDis151;
+        protected TextBox Description;
+        protected HtmlTableRow IsDis152;
+        protected RadioButton IsComment1;
+        protected RadioButton IsComment2;
+        protected HtmlTableRow IsDis13;
+        protected TextBox ExtLink;
+        protected HtmlTableRow IsDis16;
+        protected Button Button1;
+        protected HtmlForm form1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            //版权
+            renveNia_Version.Copyright();
+
+            if (!IsPostBack)
+            {
+                //获取栏目编号
+                int columnID;
+                columnID = renveNia_Function.RequestIsNumber("ColumnID");
+
+                //获取当前栏目名称
+                String curColumnName;
+                curColumnName = (String)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnName] from [renveNia_Column] where [ColumnID]=" + columnID);
+
+                //显示当前位置
+                pLocation.InnerHtml = "当前位置：信息管理&nbsp;&gt;&gt;&nbsp;" + curColumnName;
+
+                //操作对象名称
+                pTitle.InnerHtml = "添加<font color=\"#ff0000\">" + curColumnName + "</font>&nbsp;&nbsp;<a href=\"javascript:tGoto();\" onclick=\"javascript:tRedirect('InfoShow.aspx?ColumnID=" + columnID + "');return false;\">返回上一级▲</a>";
+
+                sASpecialID.InnerHtml = renveNia_Info.SpecialBox("");
+
+                PubTime.Text = string.Format("{0:G}", System.Convert.ToDateTime(System.DateTime.Now));
+
+                //获取信息项
+                String curColumnItem;
+                curColumnItem = (String)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID);
+
+                String strTemp;
+                strTemp = curColumnItem;
+                char[] split = new char[] { ',' };
+                string[] strArray = strTemp.Split(split);
+
+                if (Array.IndexOf(strArray, "1") < 0) IsDis1.Visible = false;
+                if (Array.IndexOf(strArray, "2") < 0) IsDis2.Visible = false;
+                if (Array.IndexOf(strArray, "3") < 0) IsDis3.Visible = false;
+                if (Array.IndexOf(strArray, "4") < 0) IsDis4.Visible = false;
+                if (Array.IndexOf(strArray, "5") < 0) IsDis5.Visible = false;
+                if (Array.IndexOf(strArray, "6") < 0) IsDis6.Visible = false;
+                if (Array.IndexOf(strArray, "7") < 0) IsDis7.Visible = false;
+                if (Array.IndexOf(strArray, "8") < 0) IsDis8.Visible = false;
+                if (Array.IndexOf(strArray, "9") < 0) IsDis9.Visible = false;
+                if (Array.IndexOf(strArray, "10") < 0) IsDis10.Visible = false;
+                if (Array.IndexOf(strArray, "13") < 0) IsDis13.Visible = false;
+                if (Array.IndexOf(strArray, "14") < 0) IsDis14.Visible = false;
+                if (Array.IndexOf(strArray, "15") < 0)
+                {
+                    IsDis151.Visible = false;
+                    IsDis152.Visible = false;
+                }
+                if (Array.IndexOf(strArray, "16") < 0) IsDis16.Visible = false;
+            }
+        }
+
+        protected void Button1_Click(object sender, EventArgs e)
+        {
+            //初始化表单变量
+
+            //栏目编号
+            int columnID;
+            columnID = renveNia_Function.RequestIsNumber("ColumnID");
+
+            //专题编号  
+            String aSpecialID;
+            aSpecialID = "";
+            if (Request["ASpecialID"]!=null) aSpecialID = Request["ASpecialID"].ToString();
+
+            //是否审核
+            int isAudit;
+            isAudit = 1;
+            if (IsAudit2.Checked) isAudit = 0;
+
+            //排序编号
+            int orderID;
+            orderID = 99999;
+
+            //标题颜色
+            String titleColor;
+            titleColor = TitleColor.SelectedValue.ToString();
+
+            //信息标题
+            String title;
+            title = renveNia_Function.InputText(Title.Text.ToString());
+
+            //副标题  
+            String subTitle;
+            subTitle = renveNia_Function.InputText(SubTitle.Text.ToString());
+
+            //信息图片
+            String infoPic;
+            infoPic = "";
+
+            //简介
+            String intro;
+            intro = renveNia_Function.stringCut(renveNia_Function.InputText(Intro.Text.ToString()),250);
+
+            //内容
+            String content;
+            content = renveNia_Function.InputText(Content.Value);
+
+            //附件路径
+            String annexPath;
+            annexPath = "";
+
+            //作者
+            String author;
+            author = renveNia_Function.InputText(Author.Text.ToString());
+
+            //信息来源
+            String copyFrom;
+            copyFrom = renveNia_Function.InputText(CopyFrom.Text.ToString());
+
+            //是否置顶
+            int isTop;
+            isTop = 0;
+
+            //是否固顶
+            int isElite;
+            isElite = 0;
+
+            //是否有图片
+            int isPic;
+            isPic = 0;
+
+            //是否允许评论
+            int isComment;
+            isComment = 1;
+            if (IsComment2.Checked) isComment = 0;
+
+            //发布时间
+            DateTime pubTime;
+            pubTime = System.DateTime.Now;
+            if (PubTime.Text != null)
+            {
+                try
+                {
+                    pubTime = System.Convert.ToDateTime(PubTime.Text.ToString());
+                }
+                catch { }
+            }
+
+            //浏览次数
+            int viewCount;
+            viewCount = 0;
+
+            //评论次数
+            int commentCount;
+            commentCount = 0;
+
+            //关键字
+            String keywords;
+            keywords = renveNia_Function.InputText(Keywords.Text.ToString());
+
+            //简要说明
+            String description;
+            description = renveNia_Function.InputText(Description.Text.ToString());
+
+            //外部链接
+            String extLink;
+            extLink = renveNia_Function.InputText(ExtLink.Text.ToString());
+
+            //是否已删除
+            int deleted;
+            deleted = 0;
+
+            //发布IP
+            String pubIP;
+            pubIP = renveNia_Function.GetClientIP();
+
+            //录入者
+            String inputer;
+            inputer = HttpContext.Current.Request.Cookies["Admin"]["loginEmail"].ToString();
+
+            //信息图片上传
+            if (FileUpload1.HasFile)
+            {
+                try
+                {
+                    infoPic = "/UploadFile/InfoFile/" + renveNia_Function.GetDateName(FileUpload1.FileName);
+                    FileUpload1.SaveAs(Server.MapPath(infoPic));
+                    FileUpload1.Dispose();
+
+                    //是否有图片
+                    isPic = 1;
+                }
+                catch { }
+            }
+
+            //附件文件上传
+            if (FileUpload2.HasFile)
+            {
+                try
+                {
+                    annexPath = "/UploadFile/AnnexFile/" + renveNia_Function.GetDateName(FileUpload2.FileName);
+                    FileUpload2.SaveAs(Server.MapPath(annexPath));
+                    FileUpload2.Dispose();
+                }
+                catch { }
+            }
+
+            //查询该栏目下的信息记录数
+            int existInfo;
+            existInfo = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Info] where [ColumnID]=" + columnID);
+
+            //执行添加操作
+            string strSql;
+            strSql = "insert into [renveNia_Info](";
+            strSql = strSql + "[ColumnID],[ASpecialID],[IsAudit],[OrderID],";     
+            strSql = strSql + "[TitleColor],[Title],[SubTitle],[InfoPic],[Intro],[Content],[AnnexPath],";
+            strSql = strSql + "[Author],[CopyFrom],[IsTop],[IsElite],[IsPic],[IsComment],[PubTime],";
+            strSql = strSql + "[Keywords],[Description],[AddTime],[ViewTime],[CommentTime],";
+            strSql = strSql + "[ViewCount],[CommentCount],[ExtLink],[Deleted],[PubIP],[Inputer]";
+            strSql = strSql + ") values(";
+            strSql = strSql + "" + columnID + ",@ASpecialID," + isAudit + ",'" + orderID + "',";
+            strSql = strSql + "'" + titleColor + "','" + title + "','" + subTitle + "','" + infoPic + "','" + intro + "','" + content + "','" + annexPath + "',";
+            strSql = strSql + "'" + author + "','" + copyFrom + "'," + isTop + "," + isElite + "," + isPic + "," + isComment + ",'" + pubTime + "',";
+            strSql = strSql + "'" + keywords + "','" + description + "','" + System.DateTime.Now + "','" + System.DateTime.Now + "','" + System.DateTime.Now + "',";
+            strSql = strSql + "" + viewCount + "," + commentCount + ",'" + extLink + "'," + deleted + ",@PubIP,@Inputer)";
+            renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@ASpecialID", aSpecialID), new SqlParameter("@PubIP", pubIP), new SqlParameter("@Inputer", inputer) });
+
+            //生成HTML
+            renveNia_Html.HtmlInfo(0);
+
+            //栏目下首条信息，生成栏目页
+            if (existInfo == 0) { renveNia_Html.HtmlAll("InfoShow.aspx?ColumnID=" + columnID); }
+
+            //信息添加成功，提示并返回
+            Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，信息添加成功！\\n');window.location.href='InfoShow.aspx?ColumnID=" + columnID + "';</script>");
+
+        }
+    }
+}
