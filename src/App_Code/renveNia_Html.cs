@@ -594,7 +594,7 @@ namespace renveNia.CMS
             {
                 string TagStrIN = "";
                 string infolooptemplate = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 12).Trim();
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
                 int loopnum = renveNia_Function.ExportNumber(TagStrPro[0].ToString(), 5);
                 int loopTitleLen = 0;
@@ -713,7 +713,7 @@ namespace renveNia.CMS
                 string aboutColumnIDStr = GetAColumnID();
                 string loopInfoTagStr = "";
                 string loopInfoTemplate = "";
-                loopInfoTagStr = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 13).Trim();
+                loopInfoTagStr = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] loopInfoTagStrPro = loopInfoTagStr.Split(',');
                 int loopInfoNum = renveNia_Function.ExportNumber(loopInfoTagStrPro[0].ToString(), 4);
                 int loopInfoTitleLen = 0;
@@ -791,7 +791,7 @@ namespace renveNia.CMS
             try
             {
                 string TagStr_IN = "";
-                TagStr_IN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 14).Trim();
+                TagStr_IN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStr_INPro = TagStr_IN.Split(',');
                 string[] export_NameSina = TagStr_INPro[0].ToString().Split('|');
                 string export_Name = TagStr_INPro[1].ToString();
@@ -866,7 +866,7 @@ namespace renveNia.CMS
                 }
                 string column_TagStr = "";
                 string column_templatestr = "";
-                column_TagStr = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 14).Trim();
+                column_TagStr = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 if (column_TagStr.Length > 0)
                 {
                     string[] column_TagStrPro = column_TagStr.Split(',');
@@ -941,7 +941,7 @@ namespace renveNia.CMS
             {
                 string TagStrIN = "";
                 string comtemplate = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 15).Trim();
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
                 int comnum = renveNia_Function.ExportNumber(TagStrPro[0].ToString(), 10);
 
@@ -1008,7 +1008,7 @@ namespace renveNia.CMS
             {
                 string TagStrIN = "";
                 string comtemplate = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 15).Trim();
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
                 int comnum = renveNia_Function.ExportNumber(TagStrPro[0].ToString(), 10);
 
@@ -1180,7 +1180,7 @@ namespace renveNia.CMS
             {
                 string TagStrIN = "";
                 string infolooptemplate = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 12).Trim();
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
                 int loopnum = System.Convert.ToInt32(TagStrPro[0].ToString());
                 int loopTitleLen = 0;
@@ -1229,7 +1229,7 @@ namespace renveNia.CMS
             try
             {
                 string TagStrIN = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 12);
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1);
                 string[] TagStrPro = TagStrIN.Split(',');
                 int loopnum = System.Convert.ToInt32(TagStrPro[0].ToString());
                 returnInt = ((int)(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [renveNia_Info] WHERE [Deleted]=0 and [IsAudit]=1 and [ColumnID]=" + mColumnID)) + loopnum - 1) / loopnum;
@@ -1326,7 +1326,7 @@ namespace renveNia.CMS
             {
                 string TagStrIN = "";
                 string infolooptemplate = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 12).Trim();
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
                 int loopnum = System.Convert.ToInt32(TagStrPro[0].ToString());
                 int loopTitleLen = 0;
@@ -1375,7 +1375,7 @@ namespace renveNia.CMS
             try
             {
                 string TagStrIN = "";
-                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 12);
+                TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1);
                 string[] TagStrPro = TagStrIN.Split(',');
                 int loopnum = System.Convert.ToInt32(TagStrPro[0].ToString());
                 returnInt = ((int)(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [renveNia_Info] WHERE [Deleted]=0 and [IsAudit]=1 and ( [ASpecialID] like '%H" + mSpecialID + "Z%' )")) + loopnum - 1) / loopnum;

@@ -128,7 +128,7 @@ namespace renveNia.CMS
                     CommandType.Text, strSql);
                 if (RcdSet.Read())
                 {
-                    renveNia_Function.FileDelete("advjs/" + RcdSet["ShowType"].ToString() + "/" + RcdSet["BoardID"].ToString() + ".js");
+                    renveNia_Function.FileDelete("/renvenia_adv/" + RcdSet["ShowType"].ToString() + "/" + RcdSet["BoardID"].ToString() + ".js");
                 }
                 //关闭对象释放资源
                 RcdSet.Close();

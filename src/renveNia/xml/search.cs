@@ -378,7 +378,7 @@ namespace renveNia.CMS
 					strHtml = strHtml.Replace(item,loop_search(item,mKeyword,currentPage));
 
 					//分页字段替换
-					strHtml = strHtml.Replace("{renvenia:page}",PageShow("Search.aspx?keyword="+HttpContext.Current.Server.UrlPathEncode(mKeyword)+"&",pageCount,currentPage));
+					strHtml = strHtml.Replace("{renvenia:page}",renveNia_Function.PageShow("Search.aspx?keyword="+HttpContext.Current.Server.UrlPathEncode(mKeyword)+"&",pageCount,currentPage));
 
 					//搜索关键词替换
 					strHtml = strHtml.Replace("{search:keyword}",mKeyword);
@@ -414,7 +414,7 @@ namespace renveNia.CMS
 				//获取标签属性
 				string MParameters = "";
 				string MContent = "";
-				MParameters = Tag.Substring(Tag.IndexOf("(")+1,Tag.IndexOf(")")-14).Trim();	//TITLELEN参数值，若有此值，则表示文章的标题长度怎加入此属性，单位为字符
+				MParameters = Tag.Substring(Tag.IndexOf("(")+1,Tag.IndexOf(")")-Tag.IndexOf("(")-1).Trim();	//TITLELEN参数值，若有此值，则表示文章的标题长度怎加入此属性，单位为字符
 				MContent = Tag.Substring(Tag.IndexOf(")")+2).Replace("{/renvenia:search}","");	//主块模板
 
 				//获取循环参数
@@ -463,7 +463,7 @@ namespace renveNia.CMS
 			try
 			{
 				string MParameters = "";
-				MParameters = TagStr.Substring(TagStr.IndexOf("(")+1,TagStr.IndexOf(")")-14);
+				MParameters = TagStr.Substring(TagStr.IndexOf("(")+1,TagStr.IndexOf(")")-TagStr.IndexOf("(")-1);
 
 				string[] StrOut = MParameters.Split(',');
 				int topNumber = Convert.ToInt32(StrOut[0].ToString());
@@ -505,70 +505,6 @@ namespace renveNia.CMS
 			catch(Exception ex)
 			{
 				HttpContext.Current.Response.Write("Search_C01<br/>"+ex.Message);
-				HttpContext.Current.Response.End();
-			}
-			return returnStr;
-		}
-
-		/// <summary>
-		/// 产生翻页列表
-		/// </summary>
-		/// <param name="SiteURL">文章所属栏目的URL</param>
-		/// <param name="PageCount">总页数</param>
-		/// <param name="CurrentPage">当前页数</param>
-		/// <returns>string</returns>
-		private static string PageShow(string SiteURL,int PageCount,int CurrentPage)
-		{
-			string returnStr = "";
-			try
-			{
-				int CurrentGroup = Convert.ToInt32((CurrentPage + 9)/10);
-				int LastPageNum = (CurrentGroup) * 10;
-				int StartPageNum = LastPageNum - 9;
-				
-				if (StartPageNum < 1)
-				{
-					StartPageNum = 1;
-				}
-				if (LastPageNum > PageCount)
-				{
-					LastPageNum = PageCount;
-				}
-				
-				//分页列表
-				//上一页处理
-				if (CurrentPage > 1)
-				{
-					returnStr = returnStr +"<a href=\"" + SiteURL + "page=" + Convert.ToString(CurrentPage-1) + "\">Previous</a>";
-				}
-				else
-				{
-					returnStr += "<font disabled=\"disabled\">Previous</font>";
-				}
-				for (int i = StartPageNum; i < (LastPageNum+1); i++)
-				{
-					if (i == CurrentPage)
-					{
-						returnStr += "<span>"+i.ToString()+"</span>";
-					}
-					else
-					{
-						returnStr += "<a href=\"" + SiteURL + "page="+i.ToString() + "\">"+ i.ToString() + "</a>";
-					}
-				}
-				//下一页处理
-				if (CurrentPage < PageCount)
-				{
-					returnStr = returnStr + "<a href=\"" + SiteURL + "page=" + Convert.ToString(CurrentPage+1) + "\">Next</a>";
-				}
-				else
-				{
-					returnStr += "<font disabled=\"disabled\">Next</font>";
-				}
-			}
-			catch(Exception ex)
-			{
-				HttpContext.Current.Response.Write("Search_C02<br/>"+ex.Message);
 				HttpContext.Current.Response.End();
 			}
 			return returnStr;

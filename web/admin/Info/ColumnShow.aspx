@@ -1,0 +1,20 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="renveNia.CMS.admin_Info_ColumnShow" %>
+<!DOCTYPE html PUBLIC "-//W3C//DTD XHTML 1.0 Transitional//EN" "http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd">
+<html xmlns="http://www.w3.org/1999/xhtml">
+<head id="Head1" runat="server">
+<meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
+<title>栏目管理</title>
+<script type="text/javascript" src="../skin/common.js"></script>
+</head>
+<body>
+<form id="form1" runat="server">
+<div>当前位置：网站栏目</div>
+<p>栏目管理&nbsp;&nbsp;<a href="ColumnAdd.aspx"><strong>+</strong>添加栏目</a></p>
+<table width="100%" border="0" cellspacing="0" cellpadding="0">
+<tr>
+<td id="show_content" runat="server"></td>
+</tr>
+</table>
+</form>
+</body>
+</html>
