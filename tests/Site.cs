@@ -74,7 +74,7 @@ namespace renveNia.CMS.Tests
         // A column added through ColumnAdd's handler (an article list unless another ColumnType is given).
         public int AddColumn(string name, string dir, string type = "2", int parent = 0)
         {
-            Host.Call("/admin/Info/ColumnAdd.aspx", "", "ParentID=" + parent + "&ColumnTemplate=column.html&InfoTemplate=info.html", Admin, a => Pages.Click(Pages.Open<admin_Info_ColumnAdd>(
+            Host.Call("/admin/Info/ColumnAdd.aspx", "", "ParentID=" + parent + "&ColumnTemplate=/Template/column.html&InfoTemplate=/Template/info.html", Admin, a => Pages.Click(Pages.Open<admin_Info_ColumnAdd>(
                 "ColumnType", new DropDownList { Items = { a[2] } }, "ColumnName", new TextBox { Text = a[0] }, "ColumnDir", new TextBox { Text = a[1] },
                 "Label1", new Label(), "Label2", new Label(), "FileUpload1", new FileUpload(), "Readme", new FCKeditor(),
                 "Keywords", new TextBox(), "Description", new TextBox(), "ExtLink", new TextBox())), name, dir, type);
@@ -148,7 +148,7 @@ namespace renveNia.CMS.Tests
 
     internal class Worker : SimpleWorkerRequest
     {
-        private readonly string _verb, _cookies, _range;
+        private readonly string _page, _verb, _cookies, _range;
         private readonly byte[] _body;
         private readonly MemoryStream _out = new MemoryStream();
         private int _status = 200;
@@ -158,6 +158,7 @@ namespace renveNia.CMS.Tests
         public Worker(string page, string query, string verb, string form, string cookies, string range)
             : base(page, query ?? "", new StringWriter())
         {
+            _page = "/" + page.TrimStart('/');
             _verb = verb;
             _body = Encoding.UTF8.GetBytes(form ?? "");
             _cookies = cookies;
@@ -165,6 +166,10 @@ namespace renveNia.CMS.Tests
         }
 
         public override string GetHttpVerbName() { return _verb; }
+        public override string GetUriPath() { return _page; }
+        public override string GetFilePath() { return _page; }
+        public override string GetPathInfo() { return ""; }
+        public override string GetFilePathTranslated() { return Path.Combine(GetAppPathTranslated(), _page.Substring(1)); }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
         public override string GetKnownRequestHeader(int index)
         {

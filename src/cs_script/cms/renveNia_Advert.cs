@@ -126,7 +126,7 @@ namespace renveNia.CMS
                 RcdSet =
                     renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString,
                     CommandType.Text, strSql);
-                if (RcdSet.Read())
+                while (RcdSet.Read())
                 {
                     renveNia_Function.FileDelete("/renvenia_adv/" + RcdSet["ShowType"].ToString() + "/" + RcdSet["BoardID"].ToString() + ".js");
                 }
