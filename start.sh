@@ -4,6 +4,7 @@
 # 127.0.0.1:8080 (nginx in front of Mono's fastcgi-mono-server4). Ctrl-C stops them all.
 set -e
 cd "$(dirname "$0")"
+bash .ci/install mono-devel libgdiplus mono-fastcgi-server4 nginx-light
 dotnet build src/renveNia.CMS.csproj -nologo -v q
 dotnet build stubs/SqlServer/SqlServer.csproj -nologo -v q
 mkdir -p data/nginx web/UploadFile/InfoFile web/UploadFile/AnnexFile web/UploadFile/ColumnFile \
