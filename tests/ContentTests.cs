@@ -37,7 +37,6 @@ namespace renveNia.CMS.Tests
                 "Keywords", new TextBox(), "Description", new TextBox(), "IsComment2", new RadioButton(), "ExtLink", new TextBox())), title, content);
         }
 
-        private string Url(int info) { return Q("select [VisitURL] from [renveNia_Info] where [InfoID]=" + info); }
 
         [Fact]
         public void Columns_TreeAddModifyDelete()
@@ -63,7 +62,7 @@ namespace renveNia.CMS.Tests
 
             // ColumnShow?delID=local: the column, its articles and their pages go
             int article = _site.AddArticle(local, "Fair");
-            string page = Url(article);
+            string page = _site.Url(article);
             Assert.StartsWith("/desk/town/", page);
             Assert.True(_site.Exists(page));
             _site.Host.Call("/admin/Info/ColumnShow.aspx", "delID=" + local, null, Site.Admin, a =>
@@ -123,10 +122,10 @@ namespace renveNia.CMS.Tests
             string list = _site.Host.Call("/admin/Info/InfoShow.aspx", "ColumnID=" + col, null, Site.Admin, a =>
                 renveNia_Info.InfoList(renveNia_Function.RequestIsNumber("ColumnID"), 1)).Body;
             Assert.Contains("顶</font>&nbsp;First post</a>", list);
-            Assert.Contains("<a href=\"" + Url(two) + "\"  target=\"_blank\">Second post</a>", list);
+            Assert.Contains("<a href=\"" + _site.Url(two) + "\"  target=\"_blank\">Second post</a>", list);
 
             Assert.Contains("信息修改成功", Modify(one, "First post, revised", "<p>New body</p>").Body);
-            string page = _site.Read(Url(one));
+            string page = _site.Read(_site.Url(one));
             Assert.Contains("<h1>First post, revised</h1>", page);
             Assert.Contains("<p>New body</p>", page);
 
@@ -143,7 +142,7 @@ namespace renveNia.CMS.Tests
         {
             int col = _site.AddColumn("Archive", "archive");
             int id = _site.AddArticle(col, "Old news");
-            string page = Url(id);
+            string page = _site.Url(id);
             File.Delete(Path.Combine(_site.Root, page.TrimStart('/')));
             File.Delete(Path.Combine(_site.Root, "index.html"));
             File.WriteAllText(Path.Combine(_site.Root, "archive", "stale.html"), "gone");

@@ -76,14 +76,6 @@ namespace renveNia.CMS.Tests
             Assert.Equal("kept", _site.Read("/Template/keep.html"));
         }
 
-        // A column through ColumnAdd, its templates as the page's drop-downs name them (/Template/..).
-        private int Column(string name, string dir, string infoTemplate = "info.html")
-        {
-            int col = _site.AddColumn(name, dir);
-            _site.Scalar("update [renveNia_Column] set [ColumnTemplate]='/Template/column.html',[InfoTemplate]='/Template/" + infoTemplate + "' where [ColumnID]=" + col);
-            return col;
-        }
-
         private void PostComment(int id, string nick, string text)
         {
             _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id, "comment_nickname=" + nick + "&comment_email=" + HttpUtility.UrlEncode(nick + "@example.org") +
@@ -93,10 +85,10 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Comments_ListAndDeleteOneOrChecked_RepublishArticle()
         {
-            int id = _site.AddArticle(Column("Talk", "talk"), "Talked about");
+            int id = _site.AddArticle(_site.AddColumn("Talk", "talk"), "Talked about");
             PostComment(id, "Ann", "First words");
             PostComment(id, "Bob", "Second words");
-            string page = _site.Scalar("select [VisitURL] from [renveNia_Info] where [InfoID]=" + id);
+            string page = _site.Url(id);
             Assert.Contains("Second words", _site.Read(page));
             string ann = _site.Scalar("select [CommentID] from [renveNia_Comment] where [Nickname]='Ann'");
             string bob = _site.Scalar("select [CommentID] from [renveNia_Comment] where [Nickname]='Bob'");
@@ -138,8 +130,8 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Guestbook_ShowHideAndDelete_RepublishTheGuestbookPage()
         {
-            int id = _site.AddArticle(Column("Guestbook", "guestbook", "message.html"), "Leave a word");
-            string page = _site.Scalar("select [VisitURL] from [renveNia_Info] where [InfoID]=" + id);
+            int id = _site.AddArticle(_site.AddColumn("Guestbook", "guestbook", infoTemplate: "/Template/message.html"), "Leave a word");
+            string page = _site.Url(id);
             _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=Carol&msg_email=c%40example.org&msg_content=Hello+guestbook&returnURL=/", null);
             string msg = _site.Scalar("select [MsgID] from [renveNia_Msg] where [Nickname]='Carol'");
             Assert.DoesNotContain("Hello guestbook", _site.Read(page));

@@ -18,7 +18,7 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Publish_WritesArticleColumnSpecialAndIndexPages()
         {
-            int col = Col("Pub", "pub");
+            int col = _site.AddColumn("Pub", "pub");
             int id = _site.AddArticle(col, "First title", "<p>Pub body</p>");
             _site.Scalar("insert into [renveNia_Special]([SpecialName],[SpecialDir],[SpecialTemplate]) values('Spring','spring','/Template/special.html')");
             string sid = _site.Scalar("select max([SpecialID]) from [renveNia_Special]");
@@ -33,7 +33,7 @@ namespace renveNia.CMS.Tests
                 return "";
             }, id.ToString(), col.ToString(), sid);
 
-            string url = Url(id), link = "<a href=\"" + url + "\">Second title</a>";
+            string url = _site.Url(id), link = "<a href=\"" + url + "\">Second title</a>";
             Assert.StartsWith("/pub/", url);
             string page = _site.Read(url);
             Assert.Contains("<title>Second title - renveNia CMS</title>", page);
@@ -69,8 +69,8 @@ namespace renveNia.CMS.Tests
                 "<ul>{renvenia:column(on)}<li class=\"{column:current}\">{column:name}</li>{/renvenia:column}</ul>\n" +
                 "<ol>{renvenia:list(2)}<li>{info:title}</li>{/renvenia:list}</ol>\n<p>{renvenia:page}</p><em>{custom:greet}</em>");
             _site.Scalar("insert into [renveNia_Label]([LabelName],[LabelContent]) values('greet','Hello &#39;all&#39;')");
-            int other = Col("Other", "other");
-            int col = Col("Tags", "tags", "/Template/tags.html");
+            int other = _site.AddColumn("Other", "other");
+            int col = _site.AddColumn("Tags", "tags", columnTemplate: "/Template/tags.html");
             _site.AddArticle(other, "Elsewhere");
             foreach (string t in new[] { "T1", "T2", "T3" }) _site.AddArticle(col, t);
 
@@ -95,21 +95,21 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Search_ShowsResultsAndCountsKeyword()
         {
-            int col = Col("Animals", "animals");
+            int col = _site.AddColumn("Animals", "animals");
             int id = _site.AddArticle(col, "The quokka smiles");
 
-            Reply r = Request("GET", "/Search.aspx", "keyword=" + HttpUtility.UrlEncode(" quokka "), null);
+            Reply r = _site.Host.Request("GET", "/Search.aspx", "keyword=" + HttpUtility.UrlEncode(" quokka "), null);
             Assert.Equal(200, r.Status);
             Assert.Contains("<title>quokka - renveNia CMS</title>", r.Body);
             Assert.Contains("找到相关结果约1个", r.Body);
-            Assert.Contains("<li><a href=\"" + Url(id) + "\">The <font color=\"#ff0000\">quokka</font> smiles</a>", r.Body);
+            Assert.Contains("<li><a href=\"" + _site.Url(id) + "\">The <font color=\"#ff0000\">quokka</font> smiles</a>", r.Body);
             Assert.Contains("[<a href=\"/animals/index.html\">Animals</a>]", r.Body);
             Assert.Equal("1", _site.Scalar("select [Hits] from [renveNia_Keyword] where [KeyText]='quokka'"));
-            Request("GET", "/Search.aspx", "keyword=quokka&Page=1", null);
+            _site.Host.Request("GET", "/Search.aspx", "keyword=quokka&Page=1", null);
             Assert.Equal("2", _site.Scalar("select [Hits] from [renveNia_Keyword] where [KeyText]='quokka'"));
 
             // An empty (or blank) keyword is refused and not counted.
-            r = Request("GET", "/Search.aspx", "keyword=+++", null);
+            r = _site.Host.Request("GET", "/Search.aspx", "keyword=+++", null);
             Assert.Contains("alert('\\n请输入您要搜索的关键词！\\n')", r.Body);
             Assert.DoesNotContain("<ul>", r.Body);
             Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Keyword] where [KeyText]=''"));
@@ -118,10 +118,10 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Search_PagesResultsTenAtATime()
         {
-            int col = Col("Zoo", "zoo");
+            int col = _site.AddColumn("Zoo", "zoo");
             for (int i = 1; i <= 11; i++) _site.AddArticle(col, "Zebra " + i);
 
-            string p1 = Request("GET", "/Search.aspx", "keyword=Zebra", null).Body;
+            string p1 = _site.Host.Request("GET", "/Search.aspx", "keyword=Zebra", null).Body;
             Assert.Contains("找到相关结果约11个", p1);
             Assert.Equal(10, Regex.Matches(p1, "<li>").Count);
             Assert.Contains("Zebra</font> 11</a>", p1);
@@ -129,7 +129,7 @@ namespace renveNia.CMS.Tests
             Assert.Contains("<span>1</span><a href=\"Search.aspx?keyword=Zebra&page=2\">2</a>", p1);
             Assert.Contains("<a href=\"Search.aspx?keyword=Zebra&page=2\">Next</a>", p1);
 
-            string p2 = Request("GET", "/Search.aspx", "keyword=Zebra&Page=2", null).Body;
+            string p2 = _site.Host.Request("GET", "/Search.aspx", "keyword=Zebra&Page=2", null).Body;
             Assert.Single(Regex.Matches(p2, "<li>"));
             Assert.Contains("Zebra</font> 1</a>", p2);
             Assert.Contains("<a href=\"Search.aspx?keyword=Zebra&page=1\">Previous</a>", p2);
@@ -141,9 +141,9 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Comment_IsStoredCountedAndPublished()
         {
-            int id = _site.AddArticle(Col("Talk", "talk"), "Talk about it");
-            string url = Url(id);
-            Reply r = Request("POST", "/common/CommentSave.aspx", "id=" + id,
+            int id = _site.AddArticle(_site.AddColumn("Talk", "talk"), "Talk about it");
+            string url = _site.Url(id);
+            Reply r = _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id,
                 "comment_nickname=Bob&comment_email=bob%40mail.test&comment_content=" + HttpUtility.UrlEncode("Bob's view") + "&returnURL=" + HttpUtility.UrlEncode(url));
 
             Assert.Contains("alert('\\n谢谢您的评论\\n');window.location.href='" + url + "?", r.Body);
@@ -158,7 +158,7 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Comment_RefusesEmptyFieldsAndCutsLongText()
         {
-            int id = _site.AddArticle(Col("Quiet", "quiet"), "Quiet one");
+            int id = _site.AddArticle(_site.AddColumn("Quiet", "quiet"), "Quiet one");
             string[][] cases =
             {
                 new[] { "comment_email=a%40b.c&comment_content=Hi", "昵称不能为空" },
@@ -167,16 +167,16 @@ namespace renveNia.CMS.Tests
             };
             foreach (string[] c in cases)
             {
-                Reply r = Request("POST", "/common/CommentSave.aspx", "id=" + id, c[0] + "&returnURL=/x.html");
+                Reply r = _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id, c[0] + "&returnURL=/x.html");
                 Assert.Contains("alert('\\n" + c[1], r.Body);
                 Assert.DoesNotContain("谢谢您的评论", r.Body);
             }
             Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Comment] where [InfoID]=" + id));
             Assert.Equal("0", _site.Scalar("select [CommentCount] from [renveNia_Info] where [InfoID]=" + id));
-            Assert.Contains("还没有人发表评论", _site.Read(Url(id)));
+            Assert.Contains("还没有人发表评论", _site.Read(_site.Url(id)));
 
             // A comment is kept to 200 characters.
-            Request("POST", "/common/CommentSave.aspx", "id=" + id, "comment_nickname=Al&comment_email=a%40b.c&comment_content=" + new string('x', 250) + "&returnURL=/x.html");
+            _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id, "comment_nickname=Al&comment_email=a%40b.c&comment_content=" + new string('x', 250) + "&returnURL=/x.html");
             Assert.Equal(new string('x', 200), _site.Scalar("select [Content] from [renveNia_Comment] where [InfoID]=" + id));
         }
 
@@ -185,19 +185,19 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void Message_IsStoredForAuditAndPageRegenerated()
         {
-            int col = Col("Guestbook", "guestbook", "/Template/column.html", "/Template/message.html");
+            int col = _site.AddColumn("Guestbook", "guestbook", infoTemplate: "/Template/message.html");
             int id = _site.AddArticle(col, "Leave a message");
-            string url = Url(id);
+            string url = _site.Url(id);
             File.Delete(Path.Combine(_site.Root, url.TrimStart('/')));
 
-            Reply r = Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=Amy&msg_email=amy%40mail.test&msg_content=Hello+there&returnURL=" + HttpUtility.UrlEncode(url));
+            Reply r = _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=Amy&msg_email=amy%40mail.test&msg_content=Hello+there&returnURL=" + HttpUtility.UrlEncode(url));
             Assert.Contains("alert('\\n谢谢您的留言\\n');window.location.href='" + url + "?", r.Body);
             Assert.Equal("0", _site.Scalar("select [IsAudit] from [renveNia_Msg] where [Nickname]='Amy' and [Email]='amy@mail.test' and [Content]='Hello there'"));
             string page = _site.Read(url);
             Assert.Contains("action=\"/common/MsgSave.aspx?id=" + id + "\"", page);
             Assert.DoesNotContain("Hello there", page);
 
-            r = Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=&msg_email=z%40mail.test&msg_content=Hi&returnURL=/x.html");
+            r = _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=&msg_email=z%40mail.test&msg_content=Hi&returnURL=/x.html");
             Assert.Contains("昵称不能为空", r.Body);
             Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Msg] where [Email]='z@mail.test'"));
         }
@@ -207,20 +207,20 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void ViewCount_ShowsAndCountsOnlyWithTj()
         {
-            int id = _site.AddArticle(Col("Views", "views"), "Seen");
-            Assert.Equal("document.write(\"0\");", Request("GET", "/common/ViewCount.aspx", "ID=" + id, null).Body);
-            Assert.Equal("document.write(\"1\");", Request("GET", "/common/ViewCount.aspx", "ID=" + id + "&tj=true", null).Body);
-            Assert.Equal("document.write(\"2\");", Request("GET", "/common/ViewCount.aspx", "ID=" + id + "&tj=true", null).Body);
-            Assert.Equal("document.write(\"2\");", Request("GET", "/common/ViewCount.aspx", "ID=" + id, null).Body);
+            int id = _site.AddArticle(_site.AddColumn("Views", "views"), "Seen");
+            Assert.Equal("document.write(\"0\");", _site.Host.Request("GET", "/common/ViewCount.aspx", "ID=" + id, null).Body);
+            Assert.Equal("document.write(\"1\");", _site.Host.Request("GET", "/common/ViewCount.aspx", "ID=" + id + "&tj=true", null).Body);
+            Assert.Equal("document.write(\"2\");", _site.Host.Request("GET", "/common/ViewCount.aspx", "ID=" + id + "&tj=true", null).Body);
+            Assert.Equal("document.write(\"2\");", _site.Host.Request("GET", "/common/ViewCount.aspx", "ID=" + id, null).Body);
             Assert.Equal("2", _site.Scalar("select [ViewCount] from [renveNia_Info] where [InfoID]=" + id));
         }
 
         [Fact]
         public void CommentCount_ShowsTheArticlesCount()
         {
-            int id = _site.AddArticle(Col("Counted", "counted"), "Counted");
+            int id = _site.AddArticle(_site.AddColumn("Counted", "counted"), "Counted");
             _site.Scalar("update [renveNia_Info] set [CommentCount]=7 where [InfoID]=" + id);
-            Assert.Equal("document.write(\"7\");", Request("GET", "/common/CommentCount.aspx", "ID=" + id, null).Body);
+            Assert.Equal("document.write(\"7\");", _site.Host.Request("GET", "/common/CommentCount.aspx", "ID=" + id, null).Body);
         }
 
         // ---- Job 7: captcha ----
@@ -228,12 +228,12 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void SecurityCode_SendsGifAndCodeCookie()
         {
-            Reply r = Request("GET", "/common/SecurityCode.aspx", "", null);
+            Reply r = _site.Host.Request("GET", "/common/SecurityCode.aspx", "", null);
             Assert.Equal(200, r.Status);
             Assert.Equal("GIF8", Encoding.ASCII.GetString(r.Bytes, 0, 4));
             Assert.StartsWith("image/gif", r.Headers["Content-Type"]);
             Assert.Matches("^[a-z]{5}$", r.Cookies["vCode"]);
-            Assert.NotEqual(r.Cookies["vCode"], Request("GET", "/common/SecurityCode.aspx", "", null).Cookies["vCode"]);
+            Assert.NotEqual(r.Cookies["vCode"], _site.Host.Request("GET", "/common/SecurityCode.aspx", "", null).Cookies["vCode"]);
         }
 
         // ---- Job 8: download ----
@@ -242,17 +242,17 @@ namespace renveNia.CMS.Tests
         public void LoadFile_SendsWholeFileAndRanges()
         {
             File.WriteAllText(Path.Combine(_site.Root, "UploadFile", "AnnexFile", "notes.txt"), "0123456789abcdef");
-            Reply r = Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null);
+            Reply r = _site.Host.Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null);
             Assert.Equal(200, r.Status);
             Assert.Equal("0123456789abcdef", r.Body);
             Assert.Equal("attachment;filename=notes.txt", r.Headers["Content-Disposition"]);
 
-            r = Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null, null, "bytes=4-9");
+            r = _site.Host.Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null, null, "bytes=4-9");
             Assert.Equal(206, r.Status);
             Assert.Equal("456789", r.Body);
             Assert.Equal("bytes 4-9/16", r.Headers["Content-Range"]);
 
-            r = Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null, null, "bytes=10-");
+            r = _site.Host.Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/AnnexFile/notes.txt", null, null, "bytes=10-");
             Assert.Equal(206, r.Status);
             Assert.Equal("abcdef", r.Body);
             Assert.Equal("bytes 10-15/16", r.Headers["Content-Range"]);
@@ -263,38 +263,21 @@ namespace renveNia.CMS.Tests
         [Fact]
         public void IndexUpdate_RegeneratesOnlyWhenOlderThanAnHour()
         {
-            Col("Home", "home");
+            _site.AddColumn("Home", "home");
             string config = Path.Combine(_site.Root, "xml", "Config.xml");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "<IndexTime>.*</IndexTime>",
                 "<IndexTime>" + DateTime.Now.AddMinutes(-90).ToString("yyyy-MM-dd HH:mm:ss") + "</IndexTime>"));
             string index = Path.Combine(_site.Root, "index.html");
             File.Delete(index);
 
-            Request("GET", "/common/IndexUpdate.aspx", "", null);
+            _site.Host.Request("GET", "/common/IndexUpdate.aspx", "", null);
             Assert.Contains(">Home</a>", _site.Read("/index.html"));
             DateTime stamp = DateTime.Parse(Regex.Match(File.ReadAllText(config), "<IndexTime>(.*)</IndexTime>").Groups[1].Value);
             Assert.InRange(stamp, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(1));
 
             File.Delete(index);
-            Request("GET", "/common/IndexUpdate.aspx", "", null);
+            _site.Host.Request("GET", "/common/IndexUpdate.aspx", "", null);
             Assert.False(File.Exists(index));
         }
-
-        // ---- helpers ----
-
-        // A column added through ColumnAdd's handler, with the given templates.
-        private int Col(string name, string dir, string list = "/Template/column.html", string info = "/Template/info.html")
-        {
-            int id = _site.AddColumn(name, dir);
-            _site.Scalar("update [renveNia_Column] set [ColumnTemplate]='" + list + "',[InfoTemplate]='" + info + "' where [ColumnID]=" + id);
-            return id;
-        }
-
-        private Reply Request(string verb, string page, string query, string form, string cookies = null, string range = null)
-        {
-            return _site.Host.Request(verb, page, query, form, cookies, range);
-        }
-
-        private string Url(int id) { return _site.Scalar("select [VisitURL] from [renveNia_Info] where [InfoID]=" + id); }
     }
 }

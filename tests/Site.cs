@@ -72,14 +72,18 @@ namespace renveNia.CMS.Tests
         }
 
         // A column added through ColumnAdd's handler (an article list unless another ColumnType is given).
-        public int AddColumn(string name, string dir, string type = "2", int parent = 0)
+        public int AddColumn(string name, string dir, string type = "2", int parent = 0,
+            string columnTemplate = "/Template/column.html", string infoTemplate = "/Template/info.html")
         {
-            Host.Call("/admin/Info/ColumnAdd.aspx", "", "ParentID=" + parent + "&ColumnTemplate=/Template/column.html&InfoTemplate=/Template/info.html", Admin, a => Pages.Click(Pages.Open<admin_Info_ColumnAdd>(
+            Host.Call("/admin/Info/ColumnAdd.aspx", "", "ParentID=" + parent + "&ColumnTemplate=" + columnTemplate + "&InfoTemplate=" + infoTemplate, Admin, a => Pages.Click(Pages.Open<admin_Info_ColumnAdd>(
                 "ColumnType", new DropDownList { Items = { a[2] } }, "ColumnName", new TextBox { Text = a[0] }, "ColumnDir", new TextBox { Text = a[1] },
                 "Label1", new Label(), "Label2", new Label(), "FileUpload1", new FileUpload(), "Readme", new FCKeditor(),
                 "Keywords", new TextBox(), "Description", new TextBox(), "ExtLink", new TextBox())), name, dir, type);
             return int.Parse(Scalar("select [ColumnID] from [renveNia_Column] where [ColumnDir]='" + dir + "'"));
         }
+
+        // Where an article is published.
+        public string Url(int info) { return Scalar("select [VisitURL] from [renveNia_Info] where [InfoID]=" + info); }
 
         // An article added through InfoAdd's handler, which publishes it.
         public int AddArticle(int column, string title, string content = "Body text")
@@ -116,7 +120,7 @@ namespace renveNia.CMS.Tests
         public override object InitializeLifetimeService() { return null; }
 
         // A request through the ASP.NET pipeline: the .aspx page, its code-behind, the database.
-        public Reply Request(string verb, string page, string query, string form, string cookies, string range = null)
+        public Reply Request(string verb, string page, string query, string form, string cookies = null, string range = null)
         {
             var wr = new Worker(page, query, verb, form, cookies, range);
             HttpRuntime.ProcessRequest(wr);
