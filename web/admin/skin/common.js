@@ -107,3 +107,30 @@ function td_chkRow(td, id) {
         }
     }
 }
+
+// 请求后台安全验证页 page：应答正是 codes 中的一个代码时整个窗口回到登录页，否则接着做 next
+function tSecurity(page, query, codes, next) {
+    var x = new XMLHttpRequest();
+    x.onreadystatechange = function () {
+        if (x.readyState != 4) {
+            return;
+        }
+        if (codes && codes.test(x.responseText.replace(/^\s+|\s+$/g, ''))) {
+            top.location.href = '/admin/Default.aspx';
+        } else if (next) {
+            next();
+        }
+    };
+    x.open('GET', '/admin/' + page + '?id=' + new Date().getTime() + query, true);
+    x.send(null);
+}
+
+// 只允许在框架页中打开：本页载入时把顶层窗口的网址交给 SecurityURL 检查
+(function () {
+    var url = '';
+    try {
+        url = top.location.href;
+    } catch (e) {
+    }
+    tSecurity('SecurityURL.aspx', '&sUrl=' + encodeURIComponent(url), /^3000[12]$/);
+})();
