@@ -14,6 +14,8 @@ namespace renveNia.CMS.Tests
         {
             T page = new T();
             typeof(Page).GetMethod("SetContext", Members).Invoke(page, new object[] { HttpContext.Current });
+            // A form that carries a file is a postback, when FileUpload reads its file (Mono's Page keeps this in isPostBack).
+            if (HttpContext.Current.Request.Files.Count > 0) typeof(Page).GetField("isPostBack", Members).SetValue(page, true);
             for (int i = 0; i < controls.Length; i += 2)
             {
                 Control control = (Control)controls[i + 1];

@@ -65,6 +65,16 @@ namespace renveNia.CMS.Tests
 
         public const string Admin = "Admin=loginEmail=admin@renvenia.local";
 
+        // A form (fields as in a query string) posted as multipart/form-data with one file under the control's name.
+        public const string Boundary = "renveNiaUpload";
+        public static string Upload(string form, string control, string fileName, string content)
+        {
+            var body = new StringBuilder();
+            foreach (string pair in form.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+                body.Append("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + pair.Substring(0, pair.IndexOf('=')) + "\"\r\n\r\n" + HttpUtility.UrlDecode(pair.Substring(pair.IndexOf('=') + 1)) + "\r\n");
+            return body + "--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + control + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + content + "\r\n--" + Boundary + "--\r\n";
+        }
+
         // One value from the database.
         public string Scalar(string sql)
         {
@@ -177,7 +187,8 @@ namespace renveNia.CMS.Tests
         public override string GetRemoteAddress() { return "127.0.0.1"; }
         public override string GetKnownRequestHeader(int index)
         {
-            if (index == HeaderContentType && _verb == "POST") return "application/x-www-form-urlencoded";
+            if (index == HeaderContentType && _verb == "POST")
+                return Encoding.UTF8.GetString(_body).StartsWith("--" + Site.Boundary) ? "multipart/form-data; boundary=" + Site.Boundary : "application/x-www-form-urlencoded";
             if (index == HeaderContentLength && _verb == "POST") return _body.Length.ToString();
             if (index == HeaderCookie) return _cookies;
             if (index == HeaderRange) return _range;

@@ -112,6 +112,16 @@ namespace renveNia.CMS
             return m.Success ? Convert.ToInt32(m.Value) : mDefault;
         }
 
+        //上传文件允许的扩展名：图片，附件
+        public const string PicTypes = ".jpg|.jpeg|.gif|.png|.bmp";
+        public const string AnnexTypes = ".jpg|.jpeg|.gif|.png|.bmp|.txt|.pdf|.doc|.docx|.xls|.xlsx|.ppt|.pptx|.rar|.zip|.7z|.mp3|.mp4|.flv|.wmv|.avi";
+
+        //上传文件的扩展名是否在允许之列
+        public static bool FileTypeAllow(string mFileName, string mTypes)
+        {
+            return Array.IndexOf(mTypes.Split('|'), Path.GetExtension(mFileName).ToLower()) >= 0;
+        }
+
         //按当前时间生成不重复的文件名，保留扩展名
         public static string GetDateName(string mFileName)
         {
