@@ -154,6 +154,16 @@ namespace renveNia.CMS.Tests
             Assert.Contains("Old news", _site.Read("/archive/index.html"));
             Assert.Contains("Old news", _site.Read("/index.html"));
             Assert.False(_site.Exists("/archive/stale.html"));
+
+            // A failure (a file where the column's folder goes) is reported, not shown as finished.
+            int blocked = _site.AddColumn("Blocked", "blocked");
+            _site.AddArticle(blocked, "Blocked news");
+            Directory.Delete(Path.Combine(_site.Root, "blocked"), true);
+            File.WriteAllText(Path.Combine(_site.Root, "blocked"), "");
+            r = _site.Host.Call("/admin/Info/InfoIndex.aspx", "create=1", null, Site.Admin, a => { renveNia_Html.HtmlAll("InfoIndex.aspx"); return ""; });
+            File.Delete(Path.Combine(_site.Root, "blocked"));
+            Assert.Contains("Htm_D05", r.Body);
+            Assert.DoesNotContain("SetCompleted('", r.Body);
         }
 
         [Fact]

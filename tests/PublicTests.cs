@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.SessionState;
 using Xunit;
 
 namespace renveNia.CMS.Tests
@@ -22,7 +23,8 @@ namespace renveNia.CMS.Tests
             int id = _site.AddArticle(col, "First title", "<p>Pub body</p>");
             _site.Scalar("insert into [renveNia_Special]([SpecialName],[SpecialDir],[SpecialTemplate]) values('Spring','spring','/Template/special.html')");
             string sid = _site.Scalar("select max([SpecialID]) from [renveNia_Special]");
-            _site.Scalar("update [renveNia_Info] set [Title]='Second title',[Author]='Ann Lee',[ASpecialID]='H" + sid + "Z' where [InfoID]=" + id);
+            string pub = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + " 15:30:00";
+            _site.Scalar("update [renveNia_Info] set [Title]='Second title',[Author]='Ann Lee',[PubTime]='" + pub + "',[ASpecialID]='H" + sid + "Z' where [InfoID]=" + id);
 
             _site.Host.Call("/admin/Info/InfoShow.aspx", "ColumnID=" + col, null, Site.Admin, a =>
             {
@@ -39,6 +41,7 @@ namespace renveNia.CMS.Tests
             Assert.Contains("<title>Second title - renveNia CMS</title>", page);
             Assert.Contains("<h1>Second title</h1>", page);
             Assert.Contains("Ann Lee", page);
+            Assert.Contains(pub, page);
             Assert.Contains("<div><p>Pub body</p></div>", page);
             Assert.Contains("<a href=\"/pub/index.html\">Pub</a>", page);
             Assert.Contains("action=\"/common/CommentSave.aspx?id=" + id + "\"", page);
@@ -113,6 +116,10 @@ namespace renveNia.CMS.Tests
             Assert.Contains("alert('\\n请输入您要搜索的关键词！\\n')", r.Body);
             Assert.DoesNotContain("<ul>", r.Body);
             Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Keyword] where [KeyText]=''"));
+
+            // The keyword is shown HTML-encoded.
+            r = _site.Host.Request("GET", "/Search.aspx", "keyword=" + HttpUtility.UrlEncode("\"quokka\""), null);
+            Assert.Contains("<input type=\"text\" name=\"keyword\" value=\"&quot;quokka&quot;\">", r.Body);
         }
 
         [Fact]
@@ -134,6 +141,11 @@ namespace renveNia.CMS.Tests
             Assert.Contains("Zebra</font> 1</a>", p2);
             Assert.Contains("<a href=\"Search.aspx?keyword=Zebra&page=1\">Previous</a>", p2);
             Assert.Contains("<span>2</span>", p2);
+
+            // A page that is not a number shows the first page.
+            Reply p = _site.Host.Request("GET", "/Search.aspx", "keyword=Zebra&Page=two", null);
+            Assert.Equal(200, p.Status);
+            Assert.Contains("<span>1</span><a href=\"Search.aspx?keyword=Zebra&page=2\">2</a>", p.Body);
         }
 
         // ---- Job 3: comments ----
@@ -153,6 +165,11 @@ namespace renveNia.CMS.Tests
             Assert.Contains("<li>Bob ", page);
             Assert.Contains("<br>Bob's view</li>", page);
             Assert.DoesNotContain("还没有人发表评论", page);
+
+            // The return address is written as a script string and stays on this site.
+            string form = "comment_nickname=Bob&comment_email=bob%40mail.test&comment_content=Again&returnURL=";
+            Assert.Contains("href='/talk/it\\u0027s.html?", _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id, form + "/talk/it's.html").Body);
+            Assert.Contains("href='/?", _site.Host.Request("POST", "/common/CommentSave.aspx", "id=" + id, form + "http://www.example.com/").Body);
         }
 
         [Fact]
@@ -200,6 +217,11 @@ namespace renveNia.CMS.Tests
             r = _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, "msg_nickname=&msg_email=z%40mail.test&msg_content=Hi&returnURL=/x.html");
             Assert.Contains("昵称不能为空", r.Body);
             Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Msg] where [Email]='z@mail.test'"));
+
+            // The return address is written as a script string and stays on this site.
+            string form = "msg_nickname=Amy&msg_email=amy%40mail.test&msg_content=Again&returnURL=";
+            Assert.Contains("href='/guestbook/it\\u0027s.html?", _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, form + "/guestbook/it's.html").Body);
+            Assert.Contains("href='/?", _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, form + "http://www.example.com/").Body);
         }
 
         // ---- Jobs 5 and 6: counters ----
@@ -226,14 +248,27 @@ namespace renveNia.CMS.Tests
         // ---- Job 7: captcha ----
 
         [Fact]
-        public void SecurityCode_SendsGifAndCodeCookie()
+        public void SecurityCode_SendsGifAndKeepsCodeInSession()
         {
             Reply r = _site.Host.Request("GET", "/common/SecurityCode.aspx", "", null);
             Assert.Equal(200, r.Status);
             Assert.Equal("GIF8", Encoding.ASCII.GetString(r.Bytes, 0, 4));
             Assert.StartsWith("image/gif", r.Headers["Content-Type"]);
-            Assert.Matches("^[a-z]{5}$", r.Cookies["vCode"]);
-            Assert.NotEqual(r.Cookies["vCode"], _site.Host.Request("GET", "/common/SecurityCode.aspx", "", null).Cookies["vCode"]);
+            Assert.False(r.Cookies.ContainsKey("vCode"));
+
+            // The page run with a session: the code is kept there (before the GIF), a new one each time, and no cookie carries it.
+            Func<Reply> code = () => _site.Host.Call("/common/SecurityCode.aspx", "", null, null, a =>
+            {
+                SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                var page = Pages.Open<common_SecurityCode>();
+                page.GetType().GetMethod("Page_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+                return (string)HttpContext.Current.Session["vCode"];
+            });
+            Reply c1 = code(), c2 = code();
+            Assert.Matches("^[a-z]{5}GIF8", c1.Body);
+            Assert.False(c1.Cookies.ContainsKey("vCode"));
+            Assert.NotEqual(c1.Body.Substring(0, 5), c2.Body.Substring(0, 5));
         }
 
         // ---- Job 8: download ----
@@ -256,6 +291,10 @@ namespace renveNia.CMS.Tests
             Assert.Equal(206, r.Status);
             Assert.Equal("abcdef", r.Body);
             Assert.Equal("bytes 10-15/16", r.Headers["Content-Range"]);
+
+            // Only files in the upload folder are sent.
+            r = _site.Host.Request("GET", "/common/LoadFile.aspx", "filePath=/UploadFile/../renveNia.config", null);
+            Assert.DoesNotContain("DbConnection", r.Body);
         }
 
         // ---- Job 9: home page refresh ----

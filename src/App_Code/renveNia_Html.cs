@@ -249,7 +249,7 @@ namespace renveNia.CMS
                     strHtml = strHtml.Replace("{info:annex}", renveNia_Function.OutputText(InfoReader["AnnexPath"].ToString()));
                     strHtml = strHtml.Replace("{info:author}", renveNia_Function.OutputText(InfoReader["Author"].ToString()));
                     strHtml = strHtml.Replace("{info:copyfrom}", renveNia_Function.OutputText(InfoReader["CopyFrom"].ToString()));
-                    strHtml = strHtml.Replace("{info:time}", Convert.ToDateTime(InfoReader["PubTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss"));
+                    strHtml = strHtml.Replace("{info:time}", Convert.ToDateTime(InfoReader["PubTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
                     strHtml = strHtml.Replace("{info:date}", Convert.ToDateTime(InfoReader["PubTime"].ToString()).ToString("yyyy-MM-dd"));
                     strHtml = strHtml.Replace("{info:keywords}", renveNia_Function.OutputText(InfoReader["Keywords"].ToString()));
                     strHtml = strHtml.Replace("{info:description}", renveNia_Function.OutputText(InfoReader["Description"].ToString()));
@@ -360,7 +360,7 @@ namespace renveNia.CMS
                 {
                     strHtml = strHtml.Replace("{comment:nickname}", renveNia_Function.OutputText(CommentReader["Nickname"].ToString()));
                     strHtml = strHtml.Replace("{comment:content}", renveNia_Function.OutputText(CommentReader["Content"].ToString()));
-                    strHtml = strHtml.Replace("{comment:time}", Convert.ToDateTime(CommentReader["AddTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss"));
+                    strHtml = strHtml.Replace("{comment:time}", Convert.ToDateTime(CommentReader["AddTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
                     strHtml = strHtml.Replace("{comment:date}", Convert.ToDateTime(CommentReader["AddTime"].ToString()).ToString("yyyy-MM-dd"));
                     strHtml = strHtml.Replace("{comment:ip}", renveNia_Function.OutputText(CommentReader["PubIP"].ToString()));
                 }
@@ -521,7 +521,7 @@ namespace renveNia.CMS
                 {
                     strHtml = strHtml.Replace("{message:nickname}", renveNia_Function.OutputText(MsgReader["Nickname"].ToString()));
                     strHtml = strHtml.Replace("{message:content}", renveNia_Function.OutputText(MsgReader["Content"].ToString()));
-                    strHtml = strHtml.Replace("{message:time}", Convert.ToDateTime(MsgReader["AddTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss"));
+                    strHtml = strHtml.Replace("{message:time}", Convert.ToDateTime(MsgReader["AddTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
                     strHtml = strHtml.Replace("{message:date}", Convert.ToDateTime(MsgReader["AddTime"].ToString()).ToString("yyyy-MM-dd"));
                     strHtml = strHtml.Replace("{message:ip}", renveNia_Function.OutputText(MsgReader["PubIP"].ToString()));
                 }
@@ -1451,9 +1451,10 @@ namespace renveNia.CMS
                 HtmlIndex();
                 renveNia_ProgressBar.finishProgress(returnURL);
             }
-            catch
+            catch (Exception error)
             {
-
+                HttpContext.Current.Response.Write("Htm_D05<br/>" + error.Message);
+                HttpContext.Current.Response.End();
             }
         }
         #region 生成全部栏目

@@ -16,7 +16,7 @@ namespace renveNia.CMS
             mKeyword = renveNia_Search.SearchWord(mKeyword);
 
             int mPageIndex = 1;
-            if (Request["Page"] != null) { mPageIndex = Convert.ToInt32(Request["Page"].ToString()); }
+            if (Request["Page"] != null) { mPageIndex = Math.Max(renveNia_Function.RequestIsNumber("Page"), 1); }
 
             Response.Write(renveNia_Search.Search(mKeyword, mPageIndex));
 

@@ -10,7 +10,7 @@ namespace renveNia.CMS
         protected void Page_Load(object sender, EventArgs e)
         {
             int infoID = renveNia_Function.RequestIsNumber("ID");
-            int commentCount = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [CommentCount] from [renveNia_Info] where [InfoID]=" + infoID, null);
+            int commentCount = Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [CommentCount] from [renveNia_Info] where [InfoID]=" + infoID, null));
             base.Response.Write("document.write(\"" + commentCount + "\");");
         }
     }

@@ -13,7 +13,7 @@ namespace renveNia.CMS
     {
         private string GenCode(int num)
         {
-            string chars = "ABCDEFGHIJKMNOPQRSTUVWSXYZ";
+            string chars = "ABCDEFGHIJKMNOPQRSTUVWXYZ";
             string code = "";
             using (RandomNumberGenerator random = RandomNumberGenerator.Create())
             {
@@ -37,12 +37,7 @@ namespace renveNia.CMS
         {
             if ((checkCode.Trim() != "") && (checkCode != null))
             {
-                HttpCookie cookie = new HttpCookie("vCode") {
-                    Value = checkCode.ToLower()
-                };
-                DateTime now = DateTime.Now;
-                cookie.Expires = now.AddDays(1.0);
-                HttpContext.Current.Response.Cookies.Add(cookie);
+                HttpContext.Current.Session["vCode"] = checkCode.ToLower();
                 Random random = new Random();
                 int width = checkCode.Length * 15;
                 Bitmap image = new Bitmap(width, 22);

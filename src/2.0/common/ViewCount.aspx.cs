@@ -10,13 +10,13 @@ namespace renveNia.CMS
         protected void Page_Load(object sender, EventArgs e)
         {
             int infoID = renveNia_Function.RequestIsNumber("ID");
-            int viewCount = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ViewCount] from [renveNia_Info] where [InfoID]=" + infoID, null);
+            int viewCount = Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ViewCount] from [renveNia_Info] where [InfoID]=" + infoID, null));
             if (base.Request["tj"] != null)
             {
                 viewCount++;
                 base.Response.Write("document.write(\"" + viewCount + "\");");
                 string connectionString = renveNia_SQLHelper.DbConnectionString;
-                renveNia_SQLHelper.ExecuteNonQuery(connectionString, CommandType.Text, "update [renveNia_Info] set [ViewCount]=" + viewCount + ",[ViewTime]='" + DateTime.Now + "' where [InfoID]=" + infoID, null);
+                renveNia_SQLHelper.ExecuteNonQuery(connectionString, CommandType.Text, "update [renveNia_Info] set [ViewCount]=[ViewCount]+1,[ViewTime]='" + DateTime.Now + "' where [InfoID]=" + infoID, null);
             }
             else
             {

@@ -57,7 +57,7 @@ namespace renveNia.CMS
 				//关键词控制在28个字符以内
 				if (mKeyword.Length>28)
 				{
-					mKeyword = mKeyword.Substring(0,28);
+					mKeyword = mKeyword.Substring(0,28).TrimEnd(' ');
 				}
 
 				//更新数据库关键词
@@ -133,12 +133,9 @@ namespace renveNia.CMS
 			try
 			{
 				//处理输入的字符串分离成不同的单项
-				string[] str = mKeyword.Split(' ');
-				//关键词标红
-				foreach (string s in str)
-				{
-					outStr = outStr.Replace(renveNia_Function.OutputText(s.ToString()),"<font color=\"#ff0000\">"+renveNia_Function.OutputText(s.ToString())+"</font>");
-				}
+				string[] str = mKeyword.Split(new char[]{' '},StringSplitOptions.RemoveEmptyEntries);
+				//关键词标红（所有关键词一次替换，后面的关键词不会改动前面加上的标记）
+				outStr = Regex.Replace(outStr,string.Join("|",Array.ConvertAll(str,s => Regex.Escape(renveNia_Function.OutputText(s)))),"<font color=\"#ff0000\">$0</font>");
 
 			}
 			catch(Exception ex)
@@ -257,9 +254,10 @@ namespace renveNia.CMS
 		{
 			//文章字段替换
 			string returnStr = "";
+			SqlDataReader myReader = null;
 			try
 			{
-				SqlDataReader myReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"select [InfoID],[ColumnID],[Title],[InfoPic],[Intro],[Author],[CopyFrom],[PubTime],[VisitURL],[ExtLink] from [renveNia_Info] where [InfoID]="+mInfoID.ToString(),null);
+				myReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"select [InfoID],[ColumnID],[Title],[InfoPic],[Intro],[Author],[CopyFrom],[PubTime],[VisitURL],[ExtLink] from [renveNia_Info] where [InfoID]="+mInfoID.ToString(),null);
 				if (myReader.Read())
 				{
 					strHtml = strHtml.Replace("{info:id}",myReader["InfoID"].ToString());
@@ -275,7 +273,7 @@ namespace renveNia.CMS
 					strHtml = strHtml.Replace("{info:intro}",SearchRed(renveNia_Function.OutputText(myReader["Intro"].ToString()),mKeyword));
 					strHtml = strHtml.Replace("{info:author}",renveNia_Function.OutputText(myReader["Author"].ToString()));
 					strHtml = strHtml.Replace("{info:copyfrom}",renveNia_Function.OutputText(myReader["CopyFrom"].ToString()));
-					strHtml = strHtml.Replace("{info:time}",System.Convert.ToDateTime(myReader["PubTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss"));
+					strHtml = strHtml.Replace("{info:time}",System.Convert.ToDateTime(myReader["PubTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
 					strHtml = strHtml.Replace("{info:date}",System.Convert.ToDateTime(myReader["PubTime"].ToString()).ToString("yyyy-MM-dd"));
 					
 					strHtml = InfoIntroReplace(strHtml,SearchRed(renveNia_Function.OutputText(myReader["Intro"].ToString()),mKeyword));
@@ -297,6 +295,11 @@ namespace renveNia.CMS
 			{
 				HttpContext.Current.Response.Write("Search_B03<br/>"+ex.Message);
 				HttpContext.Current.Response.End();
+			}
+			finally
+			{
+				//出错时也关闭读取器及其连接
+				if (myReader!=null) myReader.Close();
 			}
 			returnStr = strHtml;
 			return returnStr;
@@ -378,10 +381,10 @@ namespace renveNia.CMS
 					strHtml = strHtml.Replace(item,loop_search(item,mKeyword,currentPage));
 
 					//分页字段替换
-					strHtml = strHtml.Replace("{renvenia:page}",renveNia_Function.PageShow("Search.aspx?keyword="+HttpContext.Current.Server.UrlPathEncode(mKeyword)+"&",pageCount,currentPage));
+					strHtml = strHtml.Replace("{renvenia:page}",renveNia_Function.PageShow("Search.aspx?keyword="+HttpContext.Current.Server.UrlEncode(mKeyword)+"&",pageCount,currentPage));
 
 					//搜索关键词替换
-					strHtml = strHtml.Replace("{search:keyword}",mKeyword);
+					strHtml = strHtml.Replace("{search:keyword}",HttpUtility.HtmlEncode(renveNia_Function.OutputText(mKeyword)));
 					//返回记录数替换
 					strHtml = strHtml.Replace("{search:result}","找到相关结果约"+GetCountNum(mKeyword)+"个");
 
@@ -409,6 +412,7 @@ namespace renveNia.CMS
 		private static string loop_search(string Tag,string mKeyword,int currentPage)
 		{
 			string returnStr = "";
+			SqlDataReader myReader = null;
 			try
 			{
 				//获取标签属性
@@ -428,7 +432,7 @@ namespace renveNia.CMS
 
 				//开始循环
 				string strSql = "select top "+topNumber+" [InfoID],[ColumnID],[IsAudit],[Title],[InfoPic],[Intro],[Author],[CopyFrom],[ViewCount],[PubTime],[Keywords],[Description],[VisitURL] from [renveNia_Info] where ([InfoID] not in  (select TOP "+topNumber*(currentPage-1)+" [InfoID] from [renveNia_Info] where "+(SearchWhere(mKeyword))+")) and "+(SearchWhere(mKeyword));
-				SqlDataReader myReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString,CommandType.Text,strSql,null);
+				myReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString,CommandType.Text,strSql,null);
 
 				while(myReader.Read())
 				{
@@ -447,6 +451,11 @@ namespace renveNia.CMS
 			{
 				HttpContext.Current.Response.Write("Search_B05"+ex.Message);
 				HttpContext.Current.Response.End();
+			}
+			finally
+			{
+				//出错时也关闭读取器及其连接
+				if (myReader!=null) myReader.Close();
 			}
 			return returnStr;
 		}
@@ -470,7 +479,11 @@ namespace renveNia.CMS
 
 				tmpPageCount = (System.Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"SELECT count(*) FROM [renveNia_Info] where  "+SearchWhereSum(mKeyword),null))+topNumber-1)/topNumber;
 			}
-			catch{}
+			catch(Exception ex)
+			{
+				HttpContext.Current.Response.Write("Search_B06<br/>"+ex.Message);
+				HttpContext.Current.Response.End();
+			}
 			return tmpPageCount;
 		}
 
@@ -481,7 +494,11 @@ namespace renveNia.CMS
 			{
 				tmpPageCount = System.Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"SELECT count(*) FROM [renveNia_Info] where  "+SearchWhereSum(mKeyword),null));
 			}
-			catch{}
+			catch(Exception ex)
+			{
+				HttpContext.Current.Response.Write("Search_B07<br/>"+ex.Message);
+				HttpContext.Current.Response.End();
+			}
 			return tmpPageCount;
 		}
 

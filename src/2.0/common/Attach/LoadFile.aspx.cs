@@ -10,7 +10,12 @@ namespace renveNia.CMS
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            string filename = base.Server.MapPath(base.Request["filePath"].ToString());
+            string filename = Path.GetFullPath(base.Server.MapPath(base.Request["filePath"].ToString()));
+            if (!filename.StartsWith(Path.GetFullPath(base.Server.MapPath("/UploadFile")) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+            {
+                base.Response.Write("Error : The file is not in the upload folder.");
+                return;
+            }
             base.Server.ScriptTimeout = 0x1c9c380;
             Stream stream = null;
             byte[] buffer = new byte[0x2710];
@@ -32,6 +37,11 @@ namespace renveNia.CMS
                     if (!range.EndsWith("-"))
                     {
                         end = long.Parse(range.Substring(range.IndexOf('-') + 1));
+                    }
+                    if (range.StartsWith("-"))
+                    {
+                        start = Math.Max(0L, info.Length - end);
+                        end = info.Length - 1L;
                     }
                 }
                 base.Response.AppendHeader("Content-Range", "bytes " + start.ToString() + "-" + end.ToString() + "/" + info.Length.ToString());
