@@ -138,6 +138,46 @@ namespace renveNia.CMS.Tests
         }
 
         [Fact]
+        public void Articles_UploadsKeepToPictureAndAttachmentTypes()
+        {
+            int col = _site.AddColumn("Files", "files");
+            int id = _site.AddArticle(col, "Report");
+            // InfoAdd, InfoPage (ColumnID) or InfoModify (InfoID) posted with one file as the picture (FileUpload1) or the attachment (FileUpload2)
+            Func<string, string, string, string> post = (page, control, file) => _site.Host.Call("/admin/Info/" + page, "ColumnID=" + col + "&InfoID=" + id, Site.Upload("", control, file, "content"), Site.Admin, a =>
+            {
+                object[] c = { "TitleColor", new DropDownList { Items = { "" } }, "Title", new TextBox { Text = "Report" }, "IsPic", new Label { Text = "0" }, "IsAudit2", new RadioButton(),
+                    "SubTitle", new TextBox(), "FileUpload1", new FileUpload(), "OldInfoPic", new Label(), "Intro", new TextBox(), "Content", new FCKeditor { Value = "Body" },
+                    "FileUpload2", new FileUpload(), "OldAnnexPath", new Label(), "Author", new TextBox(), "CopyFrom", new TextBox(), "PubTime", new TextBox(),
+                    "Keywords", new TextBox(), "Description", new TextBox(), "IsComment2", new RadioButton(), "ExtLink", new TextBox(), "InfoID", new Label { Text = "0" } };
+                return Pages.Click(a[0] == "InfoAdd.aspx" ? Pages.Open<admin_Info_InfoAdd>(c) : a[0] == "InfoPage.aspx" ? (System.Web.UI.Page)Pages.Open<admin_Info_InfoPage>(c) : Pages.Open<admin_Info_InfoModify>(c));
+            }, page).Body;
+
+            // a server page is refused, before anything is stored
+            foreach (string upload in new[] { "InfoAdd.aspx FileUpload1", "InfoAdd.aspx FileUpload2", "InfoModify.aspx FileUpload1", "InfoModify.aspx FileUpload2", "InfoPage.aspx FileUpload1" })
+                Assert.Contains("很抱歉", post(upload.Split(' ')[0], upload.Split(' ')[1], "shell.aspx"));
+            Assert.Equal("1", Q("select count(*) from [renveNia_Info] where [ColumnID]=" + col));
+            Assert.Equal("1", Q("select count(*) from [renveNia_Info] where [InfoPic]='' and [AnnexPath]='' and [InfoID]=" + id));
+            Assert.Empty(Directory.GetFiles(Path.Combine(_site.Root, "UploadFile"), "*.aspx", SearchOption.AllDirectories));
+
+            // a picture and an allowed attachment are stored
+            Assert.Contains("信息修改成功", post("InfoModify.aspx", "FileUpload2", "notes.pdf"));
+            Assert.True(_site.Exists(Q("select [AnnexPath] from [renveNia_Info] where [InfoID]=" + id)));
+            Assert.Contains("信息添加成功", post("InfoAdd.aspx", "FileUpload1", "photo.jpg"));
+            Assert.EndsWith(".jpg", Q("select [InfoPic] from [renveNia_Info] where [IsPic]=1 and [ColumnID]=" + col));
+        }
+
+        [Fact]
+        public void Articles_TopicBoxEncodesTopicNames()
+        {
+            // a topic name as SpecialAdd stores it (InputText keeps ' as &#39;), in the article's topic box and the topic list
+            Q("insert into [renveNia_Special]([IsLocked],[SpecialName],[SpecialDir],[VisitURL]) values(1,'Rock &#39;n&#39; Roll <Live>','rock','/special/rock/index.html')");
+            string box = _site.Host.Call("/admin/Info/InfoAdd.aspx", "", null, Site.Admin, a => renveNia_Info.SpecialBox("")).Body;
+            Assert.Contains("/>Rock &#39;n&#39; Roll &lt;Live&gt;&nbsp;", box);
+            string list = _site.Host.Call("/admin/Info/SpecialShow.aspx", "", null, Site.Admin, a => renveNia_Info.SpecialList(1)).Body;
+            Assert.Contains("_blank\">Rock &#39;n&#39; Roll &lt;Live&gt;", list);
+        }
+
+        [Fact]
         public void InfoIndex_Create_RegeneratesWholeSiteBehindProgressBar()
         {
             int col = _site.AddColumn("Archive", "archive");
@@ -208,7 +248,7 @@ namespace renveNia.CMS.Tests
 
             // SpecialShow?IsLocked=0&SpecialID=sp stores the flag: the list marks it ended and articles can no longer choose it
             string list = _site.Host.Call("/admin/Info/SpecialShow.aspx", "", null, Site.Admin, a => renveNia_Info.SpecialList(1)).Body;
-            Assert.Contains("Olympic Games</td>", list);
+            Assert.Contains("Olympic Games</a></td>", list);
             Assert.Contains("&SpecialID=" + sp + "&IsLocked=0", list);
             Q("update [renveNia_Special] set [IsLocked]=0 where [SpecialID]=" + sp);
             list = _site.Host.Call("/admin/Info/SpecialShow.aspx", "", null, Site.Admin, a => renveNia_Info.SpecialList(1) + "|" + renveNia_Info.SpecialBox("")).Body;

@@ -318,9 +318,9 @@ namespace renveNia.CMS
                     {
                         tempStr += "<font color=\"#ff0000\">结束</font>&nbsp;";
                     }
-                    returnStr += "<td class=\"t_row\"><a href=\"" + Table["VisitURL"].ToString() + "\" target=\"_blank\">" + tempStr + renveNia_Function.OutputText(Table["SpecialName"].ToString()) + "</td>\n";
+                    returnStr += "<td class=\"t_row\"><a href=\"" + Table["VisitURL"].ToString() + "\" target=\"_blank\">" + tempStr + HttpUtility.HtmlEncode(renveNia_Function.OutputText(Table["SpecialName"].ToString())) + "</a></td>\n";
                     returnStr += "<td class=\"t_row\">" + renveNia_Function.OutputText(Table["SpecialDir"].ToString()) + "</td>\n";
-                    returnStr += "<td class=\"t_row\">" + Convert.ToDateTime(Table["AddTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss") + "</td>\n";
+                    returnStr += "<td class=\"t_row\">" + Convert.ToDateTime(Table["AddTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss") + "</td>\n";
                     returnStr += "<td class=\"t_row\" >";
                     returnStr += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?Page=" + currentPage + "&delID=" + Table["SpecialID"].ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     returnStr += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('SpecialModify.aspx?Page=" + currentPage + "&SpecialID=" + Table["SpecialID"].ToString() + "');return false;\" >修改</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
@@ -397,10 +397,10 @@ namespace renveNia.CMS
                 while (Table.Read())
                 {
                     if(Array.IndexOf(arrSpecialID, "H" + Table["SpecialID"].ToString() + "Z")>-1){
-                        returnStr += "<input name=\"ASpecialID\" type=\"checkbox\" id=\"ASpecialID" + Table["SpecialID"].ToString() + "\" value=\"H" + Table["SpecialID"].ToString() + "Z\" checked=\"checked\" />" + Table["SpecialName"].ToString() + "&nbsp;&nbsp;";
+                        returnStr += "<input name=\"ASpecialID\" type=\"checkbox\" id=\"ASpecialID" + Table["SpecialID"].ToString() + "\" value=\"H" + Table["SpecialID"].ToString() + "Z\" checked=\"checked\" />" + HttpUtility.HtmlEncode(renveNia_Function.OutputText(Table["SpecialName"].ToString())) + "&nbsp;&nbsp;";
                     }
                     else{
-                        returnStr += "<input name=\"ASpecialID\" type=\"checkbox\" id=\"ASpecialID" + Table["SpecialID"].ToString() + "\" value=\"H" + Table["SpecialID"].ToString() + "Z\" />" + Table["SpecialName"].ToString() + "&nbsp;&nbsp;";
+                        returnStr += "<input name=\"ASpecialID\" type=\"checkbox\" id=\"ASpecialID" + Table["SpecialID"].ToString() + "\" value=\"H" + Table["SpecialID"].ToString() + "Z\" />" + HttpUtility.HtmlEncode(renveNia_Function.OutputText(Table["SpecialName"].ToString())) + "&nbsp;&nbsp;";
                     }
                 }
                 Table.Close();
@@ -862,7 +862,7 @@ namespace renveNia.CMS
             {
                 string ColumnItem=(string)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + mColumnID + "");
                 string[] arrStr = ColumnItem.Split(',');
-                int totalrec = ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [renveNia_Info] where [ColumnID]=" + mColumnID) + pagesize - 1) / pagesize;
+                int totalrec = ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [renveNia_Info] where [Deleted]=0 and [ColumnID]=" + mColumnID) + pagesize - 1) / pagesize;
                 String tableStr = "SELECT TOP " + pagesize + " * FROM [renveNia_Info] WHERE [Deleted]=0 and [ColumnID]=" + mColumnID + " and ([InfoID] NOT IN (SELECT TOP " + pagesize * (currentPage - 1) + " [InfoID] FROM [renveNia_Info] where [Deleted]=0 and [ColumnID]=" + mColumnID + " ORDER BY [PubTime] DESC,[InfoID] DESC)) ORDER BY  [PubTime] DESC,[InfoID] DESC";
                 returnStr += "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" id=\"GridView1\" style=\"width:100%;\">";
                 returnStr += "<tr onmouseover=\"bgColor='#e8eaeb';\" onmouseout=\"bgColor='#FFFFFF';\" >";
@@ -1063,7 +1063,7 @@ namespace renveNia.CMS
                     returnStr += "<td class=\"t_row\" >" + tempStr + renveNia_Function.OutputText(Table["Nickname"].ToString()) + "</td>\n";
                     returnStr += "<td class=\"t_row\" >" + renveNia_Function.OutputText(Table["Email"].ToString()) + "</td>\n";
                     returnStr += "<td class=\"t_row\" >" + renveNia_Function.OutputText(Table["Content"].ToString()) + "</td>\n";
-                    returnStr += "<td class=\"t_row\" >" + Convert.ToDateTime(Table["AddTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss") + "</td>\n";
+                    returnStr += "<td class=\"t_row\" >" + Convert.ToDateTime(Table["AddTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss") + "</td>\n";
                     returnStr += "<td class=\"t_row\" >";
                     returnStr += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?Page=" + currentPage + "&delID=" + Table["MsgID"].ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
 

@@ -51,7 +51,7 @@ namespace renveNia.CMS
             }
             if (Request["delID"] != null)
             {
-                int _ColumnID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top 1 [ColumnID] from [renveNia_Info] where [InfoID] in (" + IdList(Request["delID"].ToString()) + ")");
+                int _ColumnID = Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top 1 [ColumnID] from [renveNia_Info] where [InfoID] in (" + IdList(Request["delID"].ToString()) + ")"));
                 renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "delete from  [renveNia_Info] where [InfoID] in (" + IdList(Request["delID"].ToString()) + ")");
                 renveNia_Html.HtmlColumn(_ColumnID);
                 Response.Redirect("InfoShow.aspx?ColumnID=" + ColumnID + "&page=" + Page + "");
@@ -68,7 +68,7 @@ namespace renveNia.CMS
             }
             if (Request["InfoID"] != null)
             {
-                int _ColumnID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top 1 [ColumnID] from [renveNia_Info] where [InfoID] in (" + IdList(Request["InfoID"].ToString()) + ")");
+                int _ColumnID = Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top 1 [ColumnID] from [renveNia_Info] where [InfoID] in (" + IdList(Request["InfoID"].ToString()) + ")"));
                 renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "delete from  [renveNia_Info] where [InfoID] in (" + IdList(Request["InfoID"].ToString()) + ")");
                 renveNia_Html.HtmlColumn(_ColumnID);
                 Response.Redirect("InfoShow.aspx?ColumnID=" + ColumnID + "&page=" + Page + "");

@@ -50,6 +50,11 @@ namespace renveNia.CMS
                 isComment = 0;
             }
             string oldInfoPic = OldInfoPic.Text.ToString();
+            if (FileUpload1.HasFile && !renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，图片不允许上传此类型的文件！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                return;
+            }
             if (FileUpload1.HasFile)
             {
                 try
@@ -61,6 +66,8 @@ namespace renveNia.CMS
                 }
                 catch
                 {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，图片上传失败！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                    return;
                 }
             }
             else
@@ -140,7 +147,7 @@ namespace renveNia.CMS
                 }
                 reader.Close();
                 reader.Dispose();
-                string columnItem = (string)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID, null);
+                string columnItem = Convert.ToString(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID, null));
                 char[] separator = new char[] { ',' };
                 string[] array = columnItem.Split(separator);
                 if (Array.IndexOf(array, "5") < 0)

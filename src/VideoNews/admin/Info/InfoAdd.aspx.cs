@@ -84,7 +84,7 @@ namespace renveNia.CMS
 
                 //获取信息项
                 String curColumnItem;
-                curColumnItem = (String)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID);
+                curColumnItem = System.Convert.ToString(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID));
 
                 String strTemp;
                 strTemp = curColumnItem;
@@ -231,6 +231,18 @@ namespace renveNia.CMS
             String inputer;
             inputer = HttpContext.Current.Request.Cookies["Admin"]["loginEmail"].ToString();
 
+            //上传文件类型不允许，提示并返回
+            if (FileUpload1.HasFile && !renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，信息图片不允许上传此类型的文件！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                return;
+            }
+            if (FileUpload2.HasFile && !renveNia_Function.FileTypeAllow(FileUpload2.FileName, renveNia_Function.AnnexTypes))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，附件不允许上传此类型的文件！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                return;
+            }
+
             //信息图片上传
             if (FileUpload1.HasFile)
             {
@@ -243,7 +255,11 @@ namespace renveNia.CMS
                     //是否有图片
                     isPic = 1;
                 }
-                catch { }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，信息图片上传失败！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                    return;
+                }
             }
 
             //附件文件上传
@@ -255,7 +271,11 @@ namespace renveNia.CMS
                     FileUpload2.SaveAs(Server.MapPath(annexPath));
                     FileUpload2.Dispose();
                 }
-                catch { }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，附件上传失败！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                    return;
+                }
             }
 
             //查询该栏目下的信息记录数

@@ -77,29 +77,35 @@ namespace renveNia.CMS
 
                 //读取当前信息
                 SqlDataReader dr = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Info] where [InfoID]=" + columnID);
-                if (dr.Read())
+                try
                 {
-                    curID = System.Convert.ToInt32(dr["ColumnID"].ToString());
-                    sASpecialID.InnerHtml = renveNia_Info.SpecialBox(dr["ASpecialID"].ToString());
-                    if (System.Convert.ToInt32(dr["IsAudit"].ToString()) == 0) IsAudit2.Checked = true;
-                    TitleColor.SelectedValue = dr["TitleColor"].ToString();
-                    Title.Text = renveNia_Function.OutputText(dr["Title"].ToString());
-                    SubTitle.Text = renveNia_Function.OutputText(dr["SubTitle"].ToString());
-                    OldInfoPic.Text = dr["InfoPic"].ToString();
-                    Intro.Text = renveNia_Function.OutputText(dr["Intro"].ToString());
-                    Content.Value = renveNia_Function.OutputText(dr["Content"].ToString());
-                    OldAnnexPath.Text = dr["AnnexPath"].ToString();
-                    Author.Text = renveNia_Function.OutputText(dr["Author"].ToString());
-                    CopyFrom.Text = renveNia_Function.OutputText(dr["CopyFrom"].ToString());
-                    IsPic.Text = dr["IsPic"].ToString();
-                    if (System.Convert.ToInt32(dr["IsComment"].ToString()) == 0) IsComment2.Checked = true;
-                    PubTime.Text = dr["PubTime"].ToString();
-                    Keywords.Text = renveNia_Function.OutputText(dr["Keywords"].ToString());
-                    Description.Text = renveNia_Function.OutputText(dr["Description"].ToString());
-                    ExtLink.Text = renveNia_Function.OutputText(dr["ExtLink"].ToString());
+                    if (dr.Read())
+                    {
+                        curID = System.Convert.ToInt32(dr["ColumnID"].ToString());
+                        sASpecialID.InnerHtml = renveNia_Info.SpecialBox(dr["ASpecialID"].ToString());
+                        if (System.Convert.ToInt32(dr["IsAudit"].ToString()) == 0) IsAudit2.Checked = true;
+                        TitleColor.SelectedValue = dr["TitleColor"].ToString();
+                        Title.Text = renveNia_Function.OutputText(dr["Title"].ToString());
+                        SubTitle.Text = renveNia_Function.OutputText(dr["SubTitle"].ToString());
+                        OldInfoPic.Text = dr["InfoPic"].ToString();
+                        Intro.Text = renveNia_Function.OutputText(dr["Intro"].ToString());
+                        Content.Value = renveNia_Function.OutputText(dr["Content"].ToString());
+                        OldAnnexPath.Text = dr["AnnexPath"].ToString();
+                        Author.Text = renveNia_Function.OutputText(dr["Author"].ToString());
+                        CopyFrom.Text = renveNia_Function.OutputText(dr["CopyFrom"].ToString());
+                        IsPic.Text = dr["IsPic"].ToString();
+                        if (System.Convert.ToInt32(dr["IsComment"].ToString()) == 0) IsComment2.Checked = true;
+                        PubTime.Text = dr["PubTime"].ToString();
+                        Keywords.Text = renveNia_Function.OutputText(dr["Keywords"].ToString());
+                        Description.Text = renveNia_Function.OutputText(dr["Description"].ToString());
+                        ExtLink.Text = renveNia_Function.OutputText(dr["ExtLink"].ToString());
+                    }
                 }
-                dr.Close();
-                dr.Dispose();
+                finally
+                {
+                    dr.Close();
+                    dr.Dispose();
+                }
 
                 //获取当前栏目名称
                 String curColumnName;
@@ -113,7 +119,7 @@ namespace renveNia.CMS
 
                 //获取信息项
                 String curColumnItem;
-                curColumnItem = (String)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + curID);
+                curColumnItem = System.Convert.ToString(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + curID));
 
                 String strTemp;
                 strTemp = curColumnItem;
@@ -149,9 +155,14 @@ namespace renveNia.CMS
 
             //初始化表单变量
 
-            //栏目编号
+            //栏目编号（信息已不存在时提示并返回）
             int columnID;
-            columnID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnID] from [renveNia_Info] where [InfoID]=" + infoID);
+            columnID = System.Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnID] from [renveNia_Info] where [InfoID]=" + infoID));
+            if (columnID == 0)
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，此信息已不存在！\\n');window.location.href='InfoIndex.aspx';</script>");
+                return;
+            }
 
             //专题编号  
             String aSpecialID;
@@ -244,6 +255,18 @@ namespace renveNia.CMS
             String annexPathOld;
             annexPathOld = OldAnnexPath.Text.ToString();
 
+            //上传文件类型不允许，提示并返回
+            if (FileUpload1.HasFile && !renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，信息图片不允许上传此类型的文件！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                return;
+            }
+            if (FileUpload2.HasFile && !renveNia_Function.FileTypeAllow(FileUpload2.FileName, renveNia_Function.AnnexTypes))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，附件不允许上传此类型的文件！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                return;
+            }
+
             //信息图片上传
             if (FileUpload1.HasFile)
             {
@@ -259,7 +282,11 @@ namespace renveNia.CMS
                     //是否有图片
                     isPic = 1;
                 }
-                catch { }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，信息图片上传失败！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                    return;
+                }
             }
             else
             {
@@ -278,7 +305,11 @@ namespace renveNia.CMS
                     //删除当前附件
                     renveNia_Function.FileDelete(annexPathOld);
                 }
-                catch { }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，附件上传失败！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                    return;
+                }
             }
             else
             {
