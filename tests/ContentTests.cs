@@ -77,6 +77,45 @@ namespace renveNia.CMS.Tests
         }
 
         [Fact]
+        public void ColumnPictures_OnlyImages_OldKeptUntilTheModifyGoesThrough()
+        {
+            int top = _site.AddColumn("Pics", "pics");
+            int col = _site.AddColumn("Pic A", "pica", "2", top);
+            _site.AddColumn("Pic B", "picb", "2", top);
+            int tail = _site.AddColumn("Pics tail", "picstail"), at = Order(tail);
+            string dir = Path.Combine(_site.Root, "UploadFile", "ColumnFile"), form = "ParentID=" + top + "&ColumnTemplate=/Template/column.html&InfoTemplate=/Template/info.html";
+            File.WriteAllText(Path.Combine(dir, "old.gif"), "GIF89a");
+            Q("update [renveNia_Column] set [ColumnPic]='/UploadFile/ColumnFile/old.gif' where [ColumnID]=" + col);
+            int files = Directory.GetFiles(dir).Length;
+            // ColumnModify (ColumnID=col) with a file posted as its picture: Label1's text, then the page's output
+            Func<string, string, string> modify = (name, file) => _site.Host.Call("/admin/Info/ColumnModify.aspx", "ColumnID=" + col, Site.Upload(form, "FileUpload1", file, "GIF89a"), Site.Admin, a =>
+            {
+                var label = new Label();
+                Pages.Click(Pages.Open<admin_Info_ColumnModify>("ColumnType", new DropDownList { Items = { "2" } }, "OldParentID", new Label { Text = a[2] }, "ColumnName", new TextBox { Text = a[0] },
+                    "ColumnDir", new TextBox { Text = "pica" }, "Label1", label, "Label2", new Label(), "FileUpload1", new FileUpload(), "OldColumnPic", new Label { Text = "/UploadFile/ColumnFile/old.gif" },
+                    "Readme", new FCKeditor(), "Keywords", new TextBox(), "Description", new TextBox(), "ExtLink", new TextBox()));
+                return label.Text;
+            }, name, file, top.ToString()).Body;
+
+            // a script is refused, and so is a picture with a sibling's name: the old picture and the record stay, no file is left
+            Assert.Contains("栏目图片只能是", modify("Pic A", "shell.aspx"));
+            Assert.StartsWith("栏目名称重复", modify("Pic B", "new.gif"));
+            _site.Host.Call("/admin/Info/ColumnAdd.aspx", "", Site.Upload(form, "FileUpload1", "shell.aspx", "x"), Site.Admin, a => Pages.Click(Pages.Open<admin_Info_ColumnAdd>(
+                "ColumnType", new DropDownList { Items = { "2" } }, "ColumnName", new TextBox { Text = "Pic C" }, "ColumnDir", new TextBox { Text = "picc" }, "Label1", new Label(),
+                "Label2", new Label(), "FileUpload1", new FileUpload(), "Readme", new FCKeditor(), "Keywords", new TextBox(), "Description", new TextBox(), "ExtLink", new TextBox())));
+            Assert.Equal("0", Q("select count(*) from [renveNia_Column] where [ColumnDir]='picc'"));
+            Assert.Equal(at, Order(tail));
+            Assert.Equal(files, Directory.GetFiles(dir).Length);
+            Assert.Equal("/UploadFile/ColumnFile/old.gif", Q("select [ColumnPic] from [renveNia_Column] where [ColumnID]=" + col));
+            Assert.True(File.Exists(Path.Combine(dir, "old.gif")));
+
+            // a picture goes through and replaces the old one
+            Assert.Contains("栏目修改\"操作成功", modify("Pic A", "new.gif"));
+            string pic = Q("select [ColumnPic] from [renveNia_Column] where [ColumnID]=" + col);
+            Assert.True(pic.EndsWith(".gif") && _site.Exists(pic) && !File.Exists(Path.Combine(dir, "old.gif")), pic);
+        }
+
+        [Fact]
         public void ColumnSort_SwapsWithNeighbourCarryingChildren_EndsCannotMove()
         {
             int parent = _site.AddColumn("Sorted", "sorted");
@@ -219,6 +258,41 @@ namespace renveNia.CMS.Tests
             _site.Host.Call("/admin/Info/SpecialShow.aspx", "", "SpecialID=" + sp, Site.Admin, a => Pages.Click(Pages.Open<admin_Info_SpecialShow>()));
             Assert.Equal("0", Q("select count(*) from [renveNia_Special] where [SpecialID]=" + sp));
             Assert.False(Directory.Exists(Path.Combine(_site.Root, "special", "olympics")));
+        }
+
+        [Fact]
+        public void SpecialPictures_OnlyImages_OldKeptUntilTheModifyGoesThrough()
+        {
+            string dir = Path.Combine(_site.Root, "UploadFile", "SpecialFile"), form = "SpecialTemplate=/Template/special.html";
+            Func<string, string, string> add = (name, body) => _site.Host.Call("/admin/Info/SpecialAdd.aspx", "", body, Site.Admin, a => Pages.Click(Pages.Open<admin_Info_SpecialAdd>(
+                "SpecialName", new TextBox { Text = a[0] }, "SpecialDir", new TextBox { Text = a[0].ToLower() }, "Label1", new Label(), "Label2", new Label(),
+                "Readme", new FCKeditor(), "FileUpload1", new FileUpload(), "Keywords", new TextBox(), "Description", new TextBox())), name).Body;
+            Assert.Contains("专题图片只能是", add("Shell", Site.Upload(form, "FileUpload1", "shell.aspx", "x")));
+            Assert.Equal("0", Q("select count(*) from [renveNia_Special] where [SpecialName]='Shell'"));
+            add("Expo", form);
+            add("Fairs", form);
+            string sp = Q("select [SpecialID] from [renveNia_Special] where [SpecialDir]='expo'");
+            File.WriteAllText(Path.Combine(dir, "old.png"), "PNG");
+            Q("update [renveNia_Special] set [SpecialPic]='/UploadFile/SpecialFile/old.png' where [SpecialID]=" + sp);
+            int files = Directory.GetFiles(dir).Length;
+            // SpecialModify (SpecialID=sp) with a file posted as its picture: Label1's text, then the page's output
+            Func<string, string, string> modify = (name, file) => _site.Host.Call("/admin/Info/SpecialModify.aspx", "SpecialID=" + sp + "&Page=1", Site.Upload(form, "FileUpload1", file, "PNG"), Site.Admin, a =>
+            {
+                var label = new Label();
+                Pages.Click(Pages.Open<admin_Info_SpecialModify>("SpecialName", new TextBox { Text = a[0] }, "SpecialDir", new TextBox { Text = "expo" }, "Label1", label, "Label2", new Label(),
+                    "Readme", new FCKeditor(), "FileUpload1", new FileUpload(), "OldSpecialPic", new Label { Text = "/UploadFile/SpecialFile/old.png" }, "Keywords", new TextBox(), "Description", new TextBox()));
+                return label.Text;
+            }, name, file).Body;
+
+            Assert.Contains("专题图片只能是", modify("Expo", "shell.aspx"));
+            Assert.StartsWith("专题名称重复", modify("Fairs", "new.png"));
+            Assert.Equal(files, Directory.GetFiles(dir).Length);
+            Assert.Equal("/UploadFile/SpecialFile/old.png", Q("select [SpecialPic] from [renveNia_Special] where [SpecialID]=" + sp));
+            Assert.True(File.Exists(Path.Combine(dir, "old.png")));
+
+            Assert.Contains("专题修改\"操作成功", modify("Expo", "new.png"));
+            string pic = Q("select [SpecialPic] from [renveNia_Special] where [SpecialID]=" + sp);
+            Assert.True(pic.EndsWith(".png") && _site.Exists(pic) && !File.Exists(Path.Combine(dir, "old.png")), pic);
         }
 
         private string AddLabel(string name, string content)

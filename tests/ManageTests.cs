@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Web;
 using System.Web.UI.WebControls;
 using Xunit;
@@ -74,6 +75,20 @@ namespace renveNia.CMS.Tests
             Assert.StartsWith("模板名称已经存在", SaveTemplate("index.html", "bad", "keep.html").Body);
             Assert.Equal(index, _site.Read("/Template/index.html"));
             Assert.Equal("kept", _site.Read("/Template/keep.html"));
+            // keeping its name does not let a template be saved as another type
+            Assert.StartsWith("模板名称错误", SaveTemplate("evil.aspx", "bad", "evil.aspx").Body);
+            Assert.False(_site.Exists("/Template/evil.aspx"));
+        }
+
+        [Fact]
+        public void TemplateNames_OutsideTheTemplateFolder_AreRefused()
+        {
+            File.WriteAllText(Path.Combine(_site.Root, "outside.html"), "site page");
+            Assert.StartsWith("模板名称错误", SaveTemplate("../added.html", "bad").Body);
+            Assert.StartsWith("模板名称错误", SaveTemplate("../outside.html", "bad", "../outside.html").Body);
+            Assert.StartsWith("模板名称错误", SaveTemplate("moved.html", "bad", "../outside.html").Body);
+            Assert.False(_site.Exists("/added.html") || _site.Exists("/Template/moved.html"));
+            Assert.Equal("site page", _site.Read("/outside.html"));
         }
 
         private void PostComment(int id, string nick, string text)

@@ -79,7 +79,6 @@ namespace renveNia.CMS
                 return;
             }
             int _Depth = 0;//深度
-            int _OrderID = renveNia_Info.GetOrderID(ColumnID, _ParentID);//排序
             int _ColumnType = Convert.ToInt32(this.ColumnType.SelectedValue.ToString()); 
             string _ColumnName = renveNia_Function.InputText(this.ColumnName.Text.ToString());
             string _ColumnDir = renveNia_Function.InputText(this.ColumnDir.Text.ToString());
@@ -100,21 +99,6 @@ namespace renveNia.CMS
             {
                 _Depth = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [Depth] from [renveNia_Column] where [ColumnID]=" + _ParentID + "") + 1;
             }
-            if(this.FileUpload1.HasFile)
-            {
-                try
-                {
-                    _ColumnPic = "/UploadFile/ColumnFile/" + renveNia_Function.GetDateName(this.FileUpload1.FileName);
-                    this.FileUpload1.SaveAs(Server.MapPath(_ColumnPic));
-                    this.FileUpload1.Dispose();
-                    renveNia_Function.FileDelete(_OldColumnPic);
-                }
-                catch { }
-            }
-            else
-            {
-                _ColumnPic = _OldColumnPic;
-            }
             if ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Column] where [ParentID]=" + _ParentID + " and [ColumnName]='" + _ColumnName + "' and [ColumnID]<>" + ColumnID + "") > 0)
             {
                 this.Label1.Text = "栏目名称重复";
@@ -125,6 +109,31 @@ namespace renveNia.CMS
                 this.Label2.Text = "栏目目录重复";
                 return;
             }
+            if(this.FileUpload1.HasFile)
+            {
+                if (!renveNia_Function.FileTypeAllow(this.FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n栏目图片只能是jpg、jpeg、gif、png、bmp格式！\\n');</script>");
+                    return;
+                }
+                try
+                {
+                    _ColumnPic = "/UploadFile/ColumnFile/" + renveNia_Function.GetDateName(this.FileUpload1.FileName);
+                    this.FileUpload1.SaveAs(Server.MapPath(_ColumnPic));
+                    this.FileUpload1.Dispose();
+                    renveNia_Function.FileDelete(_OldColumnPic);
+                }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n栏目图片上传失败！\\n');</script>");
+                    return;
+                }
+            }
+            else
+            {
+                _ColumnPic = _OldColumnPic;
+            }
+            int _OrderID = renveNia_Info.GetOrderID(ColumnID, _ParentID);//排序：会移动其他栏目的序号，放在所有检测之后
             string SQLSP = "update [renveNia_Column] set "
                          + "["
                          + "ParentID"

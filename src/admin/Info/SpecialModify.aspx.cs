@@ -63,21 +63,6 @@ namespace renveNia.CMS
             string _Keywords = renveNia_Function.InputText(this.Keywords.Text.ToString());
             string _Description = renveNia_Function.InputText(this.Description.Text.ToString());
             string _OldSpecialPic = this.OldSpecialPic.Text.ToString();
-            if (this.FileUpload1.HasFile)
-            {
-                try
-                {
-                    _SpecialPic = "/UploadFile/SpecialFile/" + renveNia_Function.GetDateName(this.FileUpload1.FileName);
-                    this.FileUpload1.SaveAs(Server.MapPath(_SpecialPic));
-                    this.FileUpload1.Dispose();
-                    renveNia_Function.FileDelete(_OldSpecialPic);
-                }
-                catch { }
-            }
-            else
-            {
-                _SpecialPic = _OldSpecialPic;
-            }
             if ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Special] where [SpecialID]<>" + SpecialID + " and  [SpecialName]='" + _SpecialName + "'")>0)
             {
                 this.Label1.Text = "专题名称重复";
@@ -87,6 +72,30 @@ namespace renveNia.CMS
             {
                 this.Label2.Text = "专题目录重复";
                 return;
+            }
+            if (this.FileUpload1.HasFile)
+            {
+                if (!renveNia_Function.FileTypeAllow(this.FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n专题图片只能是jpg、jpeg、gif、png、bmp格式！\\n');</script>");
+                    return;
+                }
+                try
+                {
+                    _SpecialPic = "/UploadFile/SpecialFile/" + renveNia_Function.GetDateName(this.FileUpload1.FileName);
+                    this.FileUpload1.SaveAs(Server.MapPath(_SpecialPic));
+                    this.FileUpload1.Dispose();
+                    renveNia_Function.FileDelete(_OldSpecialPic);
+                }
+                catch
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n专题图片上传失败！\\n');</script>");
+                    return;
+                }
+            }
+            else
+            {
+                _SpecialPic = _OldSpecialPic;
             }
             string SQLSP = "update [renveNia_Special] set "
                        + "["

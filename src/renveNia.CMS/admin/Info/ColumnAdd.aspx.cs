@@ -51,7 +51,6 @@ namespace renveNia.CMS
             int IsLocked = 0;
             int ParentID = Convert.ToInt32(Request["ParentID"].ToString());
             int Depth = 0;
-            int OrderID = renveNia_Info.GetOrderID(ParentID);
             int ColumnType = Convert.ToInt32(this.ColumnType.SelectedValue.ToString());
             string ColumnName = renveNia_Function.InputText(this.ColumnName.Text.ToString());
             string ColumnDir = renveNia_Function.InputText(this.ColumnDir.Text.ToString());
@@ -76,6 +75,11 @@ namespace renveNia.CMS
 
             if (FileUpload1.HasFile)
             {
+                if (!renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n栏目图片只能是jpg、jpeg、gif、png、bmp格式！\\n');</script>");
+                    return;
+                }
                 try
                 {
                     ColumnPic = "/UploadFile/ColumnFile/" + renveNia_Function.GetDateName(FileUpload1.FileName);
@@ -84,7 +88,8 @@ namespace renveNia.CMS
                 }
                 catch
                 {
-
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n栏目图片上传失败！\\n');</script>");
+                    return;
                 }
             }
 
@@ -100,6 +105,8 @@ namespace renveNia.CMS
                 return;
             }
 
+            //排序：取序号时会移动其后栏目的序号，放在所有检测之后
+            int OrderID = renveNia_Info.GetOrderID(ParentID);
 
             string SQL = "insert into [renveNia_Column]([IsLocked],[ParentID],[Depth],[OrderID],[ColumnType],[ColumnName],"
                 + "[ColumnDir],[ColumnTemplate],[InfoTemplate],[ColumnItem],[ColumnPic],[Readme],[IsOnTop],"

@@ -50,6 +50,11 @@ namespace renveNia.CMS
             string Description = renveNia_Function.InputText(this.Description.Text.ToString());
             if (FileUpload1.HasFile)
             {
+                if (!renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n专题图片只能是jpg、jpeg、gif、png、bmp格式！\\n');</script>");
+                    return;
+                }
                 try
                 {
                     SpecialPic = "/UploadFile/SpecialFile/" + renveNia_Function.GetDateName(FileUpload1.FileName);
@@ -58,7 +63,8 @@ namespace renveNia.CMS
                 }
                 catch
                 {
-
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n专题图片上传失败！\\n');</script>");
+                    return;
                 }
             }
             try

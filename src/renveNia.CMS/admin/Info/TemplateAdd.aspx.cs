@@ -37,6 +37,12 @@ namespace renveNia.CMS
                 Label1.Text = "模板名称错误";
                 return;
             }
+            //只能保存在模板目录下
+            if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateName)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+            {
+                Label1.Text = "模板名称错误";
+                return;
+            }
             //判断名称是否已经存在
             if (File.Exists(Server.MapPath(TemplateDir + TemplateName)))
             {

@@ -32,6 +32,12 @@ namespace renveNia.CMS
                 if (Request["TemplateFile"] != null)
                 {
                     TemplateFile = Request["TemplateFile"].ToString();
+                    //只能读取模板目录下的文件
+                    if (!Path.GetFullPath(Server.MapPath("/Template/" + TemplateFile)).StartsWith(Path.GetFullPath(Server.MapPath("/Template/"))))
+                    {
+                        Label1.Text = "模板名称错误";
+                        return;
+                    }
                     TemplateName.Text = TemplateFile;
                     TemplateContent.Text = renveNia_Info.TemplateRead("/Template/" + TemplateFile);
                 }
@@ -53,8 +59,22 @@ namespace renveNia.CMS
             string TemplateContent = this.TemplateContent.Text.ToString();
             string TemplateExame = "";
 
+            //新旧模板都只能在模板目录下
+            if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateFileOld)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))) | !Path.GetFullPath(Server.MapPath(TemplateDir + TemplateName)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+            {
+                Label1.Text = "模板名称错误";
+                return;
+            }
+
             if (String.Compare(TemplateFileOld, TemplateName) == 0)
             {
+                //名称未变也只能保存为html、htm、shtml文件
+                TemplateExame = TemplateName.Substring(TemplateName.LastIndexOf('.') + 1, TemplateName.Length - TemplateName.LastIndexOf('.') - 1);
+                if (!(String.Compare(TemplateExame, "html") == 0 | String.Compare(TemplateExame, "htm") == 0 | String.Compare(TemplateExame, "shtml") == 0))
+                {
+                    Label1.Text = "模板名称错误";
+                    return;
+                }
                 renveNia_Info.TemplateAdd(TemplateDir, TemplateName, TemplateContent);
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板修改成功！\\n');window.location.href='TemplateShow.aspx';</script>");
             }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -24,6 +25,12 @@ namespace renveNia.CMS
             //删除模板
             if (Request["delFile"] != null)
             {
+                //只能删除模板目录下的文件
+                if (!Path.GetFullPath(Server.MapPath("/Template/" + Request["delFile"].ToString())).StartsWith(Path.GetFullPath(Server.MapPath("/Template/"))))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
+                    return;
+                }
                 renveNia_Function.FileDelete("/Template/" + Request["delFile"].ToString());
                 Response.Redirect("TemplateShow.aspx");
             }
@@ -43,6 +50,12 @@ namespace renveNia.CMS
                 string TemplateContent = "";
 
                 TemplateDir = "/Template/";
+                //只能复制模板目录下的文件
+                if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateFile)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
+                    return;
+                }
                 TemplateName = "Copy_" + TemplateFile;
                 TemplateContent = renveNia_Info.TemplateRead("/Template/" + TemplateFile);
 
