@@ -94,6 +94,7 @@ namespace renveNia.CMS.Tests
             string list = Show("BoardID=" + b).Body;
             Assert.Contains("Shoes", list);
             Assert.Contains("AdvertModify.aspx?AdvertID=" + ad, list);
+            Assert.Contains("name=\"AdvertID\" type=\"checkbox\" id=\"AdvertID\" value=\"" + ad + "\"", list);
 
             Reply r = _site.Host.Call("/admin/Advert/AdvertModify.aspx", "AdvertID=" + ad, "", Site.Admin, a => Pages.Click(Pages.Open<admin_Advert_AdvertModify>(
                 "AdvertName", new TextBox { Text = "Boots" }, "NavigateUrl", new TextBox { Text = "http://boots.example/" },
@@ -156,6 +157,22 @@ namespace renveNia.CMS.Tests
             Assert.Contains("此广告已在最后面，无法移动", Show("BoardID=" + b + "&AdvertID=" + bottom + "&SortStatus=2").Body);
             Assert.Equal("cab", order());
             Assert.Equal("3", _site.Scalar("select count(distinct [OrderID]) from [renveNia_Advert] where [BoardID]=" + b));
+        }
+
+        [Fact]
+        public void AdvertPicture_OfAnotherType_IsRefusedBeforeAnyChange()
+        {
+            int b = AddBoard("Pictures only", 1);
+            int ad = AddAdvert(b, "Plain ad", "http://plain.example/");
+            string shell = Site.Upload("", "FileUpload1", "shell.aspx", "content");
+            Reply r = _site.Host.Call("/admin/Advert/AdvertAdd.aspx", "BoardID=" + b, shell, Site.Admin, a => Pages.Click(Pages.Open<admin_Advert_AdvertAdd>(
+                "AdvertName", new TextBox { Text = "Shell ad" }, "NavigateUrl", new TextBox(), "FileUpload1", new FileUpload())));
+            Assert.DoesNotContain("广告添加成功", r.Body);
+            r = _site.Host.Call("/admin/Advert/AdvertModify.aspx", "AdvertID=" + ad, shell, Site.Admin, a => Pages.Click(Pages.Open<admin_Advert_AdvertModify>(
+                "AdvertName", new TextBox { Text = "Shell ad" }, "NavigateUrl", new TextBox(), "OldAdvertPic", new Label(), "FileUpload1", new FileUpload())));
+            Assert.DoesNotContain("广告修改成功", r.Body);
+            Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Advert] where [AdvertName]='Shell ad'"));
+            Assert.Empty(System.IO.Directory.GetFiles(System.IO.Path.Combine(_site.Root, "UploadFile", "AdvFile"), "*.aspx"));
         }
 
         [Fact]

@@ -79,6 +79,18 @@ namespace renveNia.CMS.Tests
             Assert.Contains("value=\"admin@renvenia.local\" name=\"Email\"", again.Body);
         }
 
+        // The login's reader is closed before the redirect ends the request: once the pool is cleared, no connection stays open.
+        [Fact]
+        public void Login_Success_LeavesNoDatabaseConnectionOpen()
+        {
+            string session = null;
+            Assert.Equal(302, Login("admin@renvenia.local", "123456", false, ref session).Status);
+            _site.Host.Call("/", "", null, null, a => { System.Data.SqlClient.SqlConnection.ClearAllPools(); return ""; });
+            int port = int.Parse(Regex.Match(_site.Read("/renveNia.config"), @"127\.0\.0\.1,(\d+)").Groups[1].Value);
+            Assert.DoesNotContain(System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+                c => c.RemoteEndPoint.Port == port && c.State == System.Net.NetworkInformation.TcpState.Established);
+        }
+
         [Fact]
         public void Login_FailuresCountedAndMoreThanFiveBlock_UnknownAccountRefused()
         {

@@ -36,6 +36,11 @@ namespace renveNia.CMS.Tests
         public void Backups_MakeListDownloadDelete_OnePerDay()
         {
             string path = "/UploadFile/DataBase/" + DateTime.Now.ToString("yyyy-MM-dd") + ".bak";
+            // a backup that fails (its folder missing) leaves no record behind
+            Directory.Delete(Path.Combine(_site.Root, "UploadFile", "DataBase"));
+            Assert.Contains("Sys_D01", _site.Host.Call("/admin/System/SysDatabase.aspx", "backup=1", null, Site.Admin, a => renveNia_System.DatabaseBackup().ToString()).Body);
+            Directory.CreateDirectory(Path.Combine(_site.Root, "UploadFile", "DataBase"));
+            Assert.Equal("0", _site.Scalar("select count(*) from [renveNia_Database]"));
             // SysDatabase?backup=1
             Reply r = _site.Host.Call("/admin/System/SysDatabase.aspx", "backup=1", null, Site.Admin, a => renveNia_System.DatabaseBackup() + "|" + renveNia_System.DatabaseData());
             Assert.StartsWith("True|", r.Body);
@@ -63,14 +68,16 @@ namespace renveNia.CMS.Tests
             Assert.True(_site.Exists(path));
         }
 
-        // AdminAdd's Button1_Click; Label1's text is returned first.
+        // AdminAdd's Button1_Click, after the page's validation as the button's postback runs it; Label1's text is returned first.
         private Reply AddAdmin(string email, string password)
         {
             return _site.Host.Call("/admin/System/AdminAdd.aspx", "", "", Site.Admin, a =>
             {
                 var label = new Label();
-                Pages.Click(Pages.Open<admin_System_AdminAdd>("Email", new TextBox { Text = a[0] }, "Password1", new TextBox { Text = a[1] },
-                    "Password2", new TextBox { Text = a[1] }, "Label1", label));
+                var page = Pages.Open<admin_System_AdminAdd>("Email", new TextBox { Text = a[0] }, "Password1", new TextBox { Text = a[1] },
+                    "Password2", new TextBox { Text = a[1] }, "Label1", label);
+                page.Validate();
+                Pages.Click(page);
                 return label.Text;
             }, email, password);
         }

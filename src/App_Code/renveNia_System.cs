@@ -31,9 +31,10 @@ namespace renveNia.CMS
         public static int LoginFailNum(string mEmail)
         {
             int mFailNum = 0;
+            SqlDataReader renveNia_sqlReader = null;
             try
             {
-                SqlDataReader renveNia_sqlReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Fail] where [Email]=@Email and [LoginIP]=@LoginIP", LoginParams(mEmail));
+                renveNia_sqlReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Fail] where [Email]=@Email and [LoginIP]=@LoginIP", LoginParams(mEmail));
                 if (renveNia_sqlReader.Read())
                 {
                     int mDiffer = renveNia_Function.TimeDiffer(DateTime.Now, (DateTime)renveNia_sqlReader["LoginTime"]);
@@ -56,6 +57,7 @@ namespace renveNia.CMS
             }
             catch (Exception ex)
             {
+                if (renveNia_sqlReader != null) { renveNia_sqlReader.Close(); }
                 HttpContext.Current.Response.Write("Sys_A01<br/>" + ex.Message);
                 HttpContext.Current.Response.End();
             }
@@ -242,7 +244,7 @@ namespace renveNia.CMS
                         mHtml += "<td class=\"t_row\" >" + renveNia_sqlReader["LoginIP"] + "</td>";
                         mHtml += "<td class=\"t_row\" >" + renveNia_sqlReader["LoginTime"] + "</td>";
                         mHtml += "<td class=\"t_row\" onClick=\"javascript:td_chkRow(this,'" + renveNia_sqlReader["AdminID"].ToString() + "');\">\n";
-                        mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?delID=" + renveNia_sqlReader["AdminID"].ToString() + "');return false;\" title=\"删除后无法恢复\">删除</a>]&nbsp;&nbsp;\n";
+                        mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:document.forms[0].action='?delID=" + renveNia_sqlReader["AdminID"].ToString() + "';document.forms[0].submit();return false;\" title=\"删除后无法恢复\">删除</a>]&nbsp;&nbsp;\n";
                         mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?defaultID=" + renveNia_sqlReader["AdminID"].ToString() + "');return false;\" title=\"初始密码为123456\" >初始密码</a>]\n";
                         mHtml += "</td>\n";
                         mHtml += "</tr>";
@@ -264,13 +266,14 @@ namespace renveNia.CMS
         public static bool DatabaseBackup()
         {
             bool mResult = true;
+            SqlDataReader renveNia_sqlReader = null;
             try
             {
                 string mDbName = renveNia_Function.XMLRead("/renveNia.config", "BaseConfig.DbName").ToString();
                 string mDbPath = "/UploadFile/DataBase/" + DateTime.Now.ToString("yyyy-MM-dd") + ".bak";
                 string sqlBackup = "use master backup database @DbName to disk=@DiskPath";
 
-                SqlDataReader renveNia_sqlReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Database] where [DbName]='" + DateTime.Now.ToString("yyyy-MM-dd") + "'");
+                renveNia_sqlReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Database] where [DbName]='" + DateTime.Now.ToString("yyyy-MM-dd") + "'");
                 if (renveNia_sqlReader.Read())
                 {
                     //当天已备份
@@ -278,8 +281,6 @@ namespace renveNia.CMS
                 }
                 else
                 {
-                    string sqlStr = "insert into [renveNia_Database](DbName,DbPath,AddTime) values('" + DateTime.Now.ToString("yyyy-MM-dd") + "','" + mDbPath + "','" + DateTime.Now + "')";
-                    renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, sqlStr);
                     SqlConnection.ClearAllPools();
 
                     SqlParameter[] mBackupParams = new SqlParameter[] {
@@ -287,12 +288,16 @@ namespace renveNia.CMS
                         new SqlParameter("@DiskPath", HttpContext.Current.Server.MapPath(mDbPath))
                     };
                     renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, sqlBackup, mBackupParams);
+                    //备份成功后再写入记录
+                    string sqlStr = "insert into [renveNia_Database](DbName,DbPath,AddTime) values('" + DateTime.Now.ToString("yyyy-MM-dd") + "','" + mDbPath + "','" + DateTime.Now + "')";
+                    renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, sqlStr);
                 }
                 renveNia_sqlReader.Close();
                 renveNia_sqlReader.Dispose();
             }
             catch (Exception ex)
             {
+                if (renveNia_sqlReader != null) { renveNia_sqlReader.Close(); }
                 HttpContext.Current.Response.Write("Sys_D01<br/>" + ex.Message);
                 HttpContext.Current.Response.End();
                 mResult = false;
@@ -320,7 +325,7 @@ namespace renveNia.CMS
                     mHtml += "<td class=\"t_row\">" + renveNia_sqlReader["DbName"].ToString() + "</td>\n";
                     mHtml += "<td class=\"t_row\" >" + string.Format("{0:G}", Convert.ToDateTime(renveNia_sqlReader["AddTime"].ToString())) + "</td>\n";
                     mHtml += "<td class=\"t_row\" >\n";
-                    mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?delID=" + renveNia_sqlReader["DbID"].ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
+                    mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:document.forms[0].action='?delID=" + renveNia_sqlReader["DbID"].ToString() + "';document.forms[0].submit();return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     mHtml += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('/common/LoadFile.aspx?filePath=" + renveNia_sqlReader["DbPath"].ToString() + "');return false;\" >下载</a>]";
                     mHtml += "</td>\n";
                     mHtml += "</tr>\n";

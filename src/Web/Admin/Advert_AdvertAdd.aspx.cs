@@ -36,6 +36,11 @@ namespace renveNia.CMS
             int iOrderID = 1;
             if (FileUpload1.HasFile)
             {
+                if (!renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，广告图片只能是" + renveNia_Function.PicTypes.Replace("|", " ") + "格式！\\n');history.back();</script>");
+                    return;
+                }
                 try
                 {
                     sPath = "/UploadFile/AdvFile/" + renveNia_Function.GetDateName(FileUpload1.FileName);
@@ -44,7 +49,8 @@ namespace renveNia.CMS
                 }
                 catch
                 {
-                    sPath = "";
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，广告图片保存失败！\\n');history.back();</script>");
+                    return;
                 }
             }
             try

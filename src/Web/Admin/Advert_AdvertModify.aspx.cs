@@ -46,6 +46,11 @@ namespace renveNia.CMS
             string sOldPath = OldAdvertPic.Text.ToString();
             if (FileUpload1.HasFile)
             {
+                if (!renveNia_Function.FileTypeAllow(FileUpload1.FileName, renveNia_Function.PicTypes))
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，广告图片只能是" + renveNia_Function.PicTypes.Replace("|", " ") + "格式！\\n');history.back();</script>");
+                    return;
+                }
                 try
                 {
                     sPath = "/UploadFile/AdvFile/" + renveNia_Function.GetDateName(FileUpload1.FileName);
@@ -54,7 +59,10 @@ namespace renveNia.CMS
                     renveNia_Function.FileDelete(sOldPath);//删除原文件
                 }
                 catch
-                { }
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，广告图片保存失败！\\n');history.back();</script>");
+                    return;
+                }
             }
             else
             {

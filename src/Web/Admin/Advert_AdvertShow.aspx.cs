@@ -36,7 +36,8 @@ namespace renveNia.CMS
                 renveNia_Advert.renvenia_Adv(BoardID);
                 Response.Redirect("AdvertShow.aspx?BoardID=" + BoardID);
             }
-            if (Request["delID"] != null)
+            //删除只从本页表单的POST提交
+            if (Request.HttpMethod == "POST" && Request["delID"] != null)
             {
                 renveNia_Advert.AdvertDel(Convert.ToInt32(Request["delID"].ToString()));
                 renveNia_Advert.renvenia_Adv(BoardID);

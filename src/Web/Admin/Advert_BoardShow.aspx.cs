@@ -23,7 +23,8 @@ namespace renveNia.CMS
             }
             this.show_content.InnerHtml = renveNia_Advert.BoardList(nowPage);
 
-            if (Request["delID"] != null)
+            //删除只从本页表单的POST提交
+            if (Request.HttpMethod == "POST" && Request["delID"] != null)
             {
                 renveNia_Advert.BoardDel(Request["delID"].ToString());
                 Response.Redirect("BoardShow.aspx?page=" + nowPage);

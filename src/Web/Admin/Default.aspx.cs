@@ -51,6 +51,7 @@ namespace renveNia.CMS
             }
             else
             {
+                rd.Close();//跳转会结束请求，先关闭
                 renveNia_System.LoginSuccess(Email1, CheckBox1.Checked);//登录成功，写入COOKIE
                 Response.Redirect("main.aspx?ID=" + renveNia_System.LoginSecurityID());
             }

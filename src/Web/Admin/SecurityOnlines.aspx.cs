@@ -51,6 +51,7 @@ namespace renveNia.CMS
                 else
                 {
                     Response.Write("20003");
+                    rd.Close();
                     Response.End();
                 }
                 rd.Close();

@@ -65,7 +65,7 @@ namespace renveNia.CMS
                     strAdvertList = strAdvertList + "<td class=\"t_row\">" + RcdSet["BoardWidth"].ToString() + "&nbsp;×&nbsp;" + RcdSet["BoardHeigh"].ToString() + "</td>\n";
                     strAdvertList = strAdvertList + "<td class=\"t_row\">" + ShowTypeName(Convert.ToInt32(RcdSet["ShowType"].ToString())) + "</td>\n";
                     strAdvertList = strAdvertList + "<td class=\"t_row\" >";
-                    strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?Page=" + currentPage + "&delID=" + RcdSet["BoardID"].ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
+                    strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:document.forms[0].action='?Page=" + currentPage + "&delID=" + RcdSet["BoardID"].ToString() + "';document.forms[0].submit();return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('BoardModify.aspx?BoardID=" + RcdSet["BoardID"].ToString() + "');return false;\" >修改</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     if (Convert.ToInt32(RcdSet["ShowType"].ToString()) != 9)
                     {
@@ -186,7 +186,7 @@ namespace renveNia.CMS
                 while (RcdSet.Read())
                 {
                     strAdvertList = strAdvertList + "<tr onmouseover=\"bgColor='#fbf9d0';\" onmouseout=\"bgColor='#FFFFFF';\"  style=\"cursor:pointer;\">\n";
-                    strAdvertList = strAdvertList + "<td class=\"t_row\"><input name=\"BoardID\" type=\"checkbox\" id=\"BoardID\" value=\"" + RcdSet["BoardID"].ToString() + "\" onClick=\"javascript:chkRow(this);\" title=\"选择/不选\"></td>\n";
+                    strAdvertList = strAdvertList + "<td class=\"t_row\"><input name=\"AdvertID\" type=\"checkbox\" id=\"AdvertID\" value=\"" + RcdSet["AdvertID"].ToString() + "\" onClick=\"javascript:chkRow(this);\" title=\"选择/不选\"></td>\n";
                     if (Convert.ToInt32(RcdSet["IsLocked"].ToString()) == 1)
                     {
                         strAdvertList = strAdvertList + "<td class=\"t_row\"><font color=\"#BB5604\">停止</font></td>\n";
@@ -203,7 +203,7 @@ namespace renveNia.CMS
 
                     strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?BoardID=" + mBoardID + "&AdvertID=" + RcdSet["AdvertID"].ToString() + "&SortStatus=1');return false;\" >上移</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?BoardID=" + mBoardID + "&AdvertID=" + RcdSet["AdvertID"].ToString() + "&SortStatus=2');return false;\" >下移</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
-                    strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?BoardID=" + mBoardID + "&delID=" + RcdSet["AdvertID"].ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
+                    strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:document.forms[0].action='?BoardID=" + mBoardID + "&delID=" + RcdSet["AdvertID"].ToString() + "';document.forms[0].submit();return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     strAdvertList = strAdvertList + "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('AdvertModify.aspx?AdvertID=" + RcdSet["AdvertID"].ToString() + "');return false;\" >修改</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
                     if (Convert.ToInt32(RcdSet["IsLocked"].ToString()) == 1)
                     {

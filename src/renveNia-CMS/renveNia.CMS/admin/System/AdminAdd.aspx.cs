@@ -21,6 +21,10 @@ namespace renveNia.CMS
 
 		protected void Button1_Click(object sender, EventArgs e)
 		{
+			if(!Page.IsValid)
+			{
+				return;
+			}
 			int IsSystem=0;//普通帐号管理
 			string Email=renveNia_Function.InputText(this.Email.Text.ToString());
 			string Password=renveNia_Function.MD5(this.Password1.Text.ToString());

@@ -20,7 +20,8 @@ namespace renveNia.CMS
 			renveNia_Version.Copyright();
 			show_content.InnerHtml=renveNia_System.AdminData();
 
-			if(Request["delID"]!=null)
+			//删除只从本页表单的POST提交
+			if(Request.HttpMethod=="POST" && Request["delID"]!=null)
 			{
 				string sqlText="delete from [renveNia_Admin] where [AdminID]=" + Convert.ToInt32(Request["delID"].ToString());
 				renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString,CommandType.Text,sqlText);

@@ -28,7 +28,8 @@ namespace renveNia.CMS
 					Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，\"创建数据库备份\"操作失败！\\n已经存在有相同日期的备份(按天计算)，请先删除备份后在尝试备份！\\n');window.location.href='SysDatabase.aspx';</script>");
 				}
 			}
-			if(Request["delID"]!=null)
+			//删除只从本页表单的POST提交
+			if(Request.HttpMethod=="POST" && Request["delID"]!=null)
 			{
 				renveNia_System.DatabaseDel(Convert.ToInt32(Request["delID"].ToString()));
 				Response.Redirect("SysDatabase.aspx");
