@@ -276,9 +276,6 @@ namespace renveNia.CMS
                     FileUpload1.SaveAs(Server.MapPath(infoPic));
                     FileUpload1.Dispose();
 
-                    //删除当前信息图片
-                    renveNia_Function.FileDelete(infoPicOld);
-
                     //是否有图片
                     isPic = 1;
                 }
@@ -315,6 +312,9 @@ namespace renveNia.CMS
             {
                 annexPath = annexPathOld;
             }
+
+            //新文件都已保存，删除当前信息图片
+            if (FileUpload1.HasFile) { renveNia_Function.FileDelete(infoPicOld); }
 
             //执行修改操作
             String strSql;
