@@ -122,6 +122,12 @@ namespace renveNia.CMS
             return Array.IndexOf(mTypes.Split('|'), Path.GetExtension(mFileName).ToLower()) >= 0;
         }
 
+        //站点文件夹mFolder(以/结尾)下的文件名mName是否仍在该文件夹内
+        public static bool FileInFolder(string mFolder, string mName)
+        {
+            return Path.GetFullPath(HttpContext.Current.Server.MapPath(mFolder + mName)).StartsWith(Path.GetFullPath(HttpContext.Current.Server.MapPath(mFolder)));
+        }
+
         //按当前时间生成不重复的文件名，保留扩展名
         public static string GetDateName(string mFileName)
         {

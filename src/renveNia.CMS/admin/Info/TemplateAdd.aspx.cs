@@ -38,7 +38,7 @@ namespace renveNia.CMS
                 return;
             }
             //只能保存在模板目录下
-            if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateName)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+            if (!renveNia_Function.FileInFolder(TemplateDir, TemplateName))
             {
                 Label1.Text = "模板名称错误";
                 return;

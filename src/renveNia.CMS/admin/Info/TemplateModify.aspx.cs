@@ -33,7 +33,7 @@ namespace renveNia.CMS
                 {
                     TemplateFile = Request["TemplateFile"].ToString();
                     //只能读取模板目录下的文件
-                    if (!Path.GetFullPath(Server.MapPath("/Template/" + TemplateFile)).StartsWith(Path.GetFullPath(Server.MapPath("/Template/"))))
+                    if (!renveNia_Function.FileInFolder("/Template/", TemplateFile))
                     {
                         Label1.Text = "模板名称错误";
                         return;
@@ -60,7 +60,7 @@ namespace renveNia.CMS
             string TemplateExame = "";
 
             //新旧模板都只能在模板目录下
-            if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateFileOld)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))) | !Path.GetFullPath(Server.MapPath(TemplateDir + TemplateName)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+            if (!renveNia_Function.FileInFolder(TemplateDir, TemplateFileOld) | !renveNia_Function.FileInFolder(TemplateDir, TemplateName))
             {
                 Label1.Text = "模板名称错误";
                 return;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -26,7 +25,7 @@ namespace renveNia.CMS
             if (Request["delFile"] != null)
             {
                 //只能删除模板目录下的文件
-                if (!Path.GetFullPath(Server.MapPath("/Template/" + Request["delFile"].ToString())).StartsWith(Path.GetFullPath(Server.MapPath("/Template/"))))
+                if (!renveNia_Function.FileInFolder("/Template/", Request["delFile"].ToString()))
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
                     return;
@@ -51,7 +50,7 @@ namespace renveNia.CMS
 
                 TemplateDir = "/Template/";
                 //只能复制模板目录下的文件
-                if (!Path.GetFullPath(Server.MapPath(TemplateDir + TemplateFile)).StartsWith(Path.GetFullPath(Server.MapPath(TemplateDir))))
+                if (!renveNia_Function.FileInFolder(TemplateDir, TemplateFile))
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
                     return;
