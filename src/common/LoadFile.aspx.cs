@@ -16,19 +16,19 @@ namespace renveNia.CMS
                 base.Response.Write("Error : The file is not in the upload folder.");
                 return;
             }
-            base.Server.ScriptTimeout = 0x1c9c380;
+            base.Server.ScriptTimeout = 30000000;
             Stream stream = null;
-            byte[] buffer = new byte[0x2710];
+            byte[] buffer = new byte[10000];
             FileInfo info = new FileInfo(filename);
             try
             {
                 base.Response.ClearContent();
                 base.Response.ClearHeaders();
-                long start = 0L;
-                long end = info.Length - 1L;
+                long start = 0;
+                long end = info.Length - 1;
                 if (base.Request.Headers["Range"] != null)
                 {
-                    base.Response.StatusCode = 0xce;
+                    base.Response.StatusCode = 206;
                     string range = base.Request.Headers["Range"].Replace("bytes=", "");
                     if (!range.StartsWith("-"))
                     {
@@ -40,12 +40,12 @@ namespace renveNia.CMS
                     }
                     if (range.StartsWith("-"))
                     {
-                        start = Math.Max(0L, info.Length - end);
-                        end = info.Length - 1L;
+                        start = Math.Max(0, info.Length - end);
+                        end = info.Length - 1;
                     }
                 }
                 base.Response.AppendHeader("Content-Range", "bytes " + start.ToString() + "-" + end.ToString() + "/" + info.Length.ToString());
-                base.Response.AppendHeader("Content-Length", (end - start + 1L).ToString());
+                base.Response.AppendHeader("Content-Length", (end - start + 1).ToString());
                 base.Response.AddFileDependency(filename);
                 base.Response.Cache.SetCacheability(HttpCacheability.Public);
                 base.Response.Cache.SetETagFromFileDependencies();
@@ -53,15 +53,15 @@ namespace renveNia.CMS
                 base.Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(base.Request.ContentEncoding.GetBytes(info.Name)));
                 stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
                 stream.Position = start;
-                long remaining = (end - start) + 1L;
-                while (remaining > 0L)
+                long remaining = (end - start) + 1;
+                while (remaining > 0)
                 {
                     if (base.Response.IsClientConnected)
                     {
                         int count;
-                        if (remaining > 0x2710L)
+                        if (remaining > 10000)
                         {
-                            count = 0x2710;
+                            count = 10000;
                         }
                         else
                         {
@@ -74,12 +74,12 @@ namespace renveNia.CMS
                         }
                         base.Response.OutputStream.Write(buffer, 0, count);
                         base.Response.Flush();
-                        buffer = new byte[0x2710];
+                        buffer = new byte[10000];
                         remaining -= count;
                     }
                     else
                     {
-                        remaining = -1L;
+                        remaining = -1;
                     }
                 }
             }

@@ -52,7 +52,7 @@ namespace renveNia.CMS
                     graphics.DrawLine(new Pen(Color.Silver), x1, y1, x2, y2);
                 }
                 Color[] colorArray = new Color[] { Color.Red, Color.Green, Color.Blue, Color.Black, Color.Orange };
-                string[] strArray = new string[] { "Arial", "Helvetica", "sans-serif", "Times" };
+                string[] fontNames = new string[] { "Arial", "Helvetica", "sans-serif", "Times" };
                 for (int j = 0; j < 12; j++)
                 {
                     int pointX = random.Next(image.Width);
@@ -63,7 +63,7 @@ namespace renveNia.CMS
                 {
                     int colorIndex = random.Next(5);
                     int fontIndex = random.Next(4);
-                    Font font = new Font(strArray[fontIndex], 12f, FontStyle.Bold);
+                    Font font = new Font(fontNames[fontIndex], 12f, FontStyle.Bold);
                     Brush brush = new SolidBrush(colorArray[colorIndex]);
                     int top = 4;
                     if (((k + 1) % 2) == 0)

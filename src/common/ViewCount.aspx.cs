@@ -15,8 +15,7 @@ namespace renveNia.CMS
             {
                 viewCount++;
                 base.Response.Write("document.write(\"" + viewCount + "\");");
-                string connectionString = renveNia_SQLHelper.DbConnectionString;
-                renveNia_SQLHelper.ExecuteNonQuery(connectionString, CommandType.Text, "update [renveNia_Info] set [ViewCount]=[ViewCount]+1,[ViewTime]='" + DateTime.Now + "' where [InfoID]=" + infoID, null);
+                renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "update [renveNia_Info] set [ViewCount]=[ViewCount]+1,[ViewTime]='" + DateTime.Now + "' where [InfoID]=" + infoID, null);
             }
             else
             {
