@@ -32,7 +32,6 @@ namespace renveNia.CMS
         {
             string Email1 = renveNia_Function.InputText(Email.Text.ToString());
             string Password1 = renveNia_Function.MD5(Password.Text.ToString());
-            string IP1 = renveNia_Function.GetClientIP();
             int FailNum = renveNia_System.LoginFailNum(Email1);
             //读取信息
             SqlDataReader rd = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Admin] where [Email]=@Email", new SqlParameter[] { new SqlParameter("@Email", Email1) });

@@ -67,8 +67,8 @@ namespace renveNia.CMS
             int ColumnID = renveNia_Function.RequestIsNumber("ColumnID");
             int _ParentID = Convert.ToInt32(Request["ParentID"].ToString());
             int _OldParentID = Convert.ToInt32(this.OldParentID.Text.ToString());
-            int ChildID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Column] where [ParentID]=" + ColumnID + "");
-            if (_ParentID != _OldParentID && ChildID > 0)
+            int ChildCount = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Column] where [ParentID]=" + ColumnID + "");
+            if (_ParentID != _OldParentID && ChildCount > 0)
             {
                 this.Label1.Text = "想要改变上级栏目，先删除或修改自己的下级栏目";
                 return;

@@ -80,16 +80,14 @@ namespace renveNia.CMS
 
                 sASpecialID.InnerHtml = renveNia_Info.SpecialBox("");
 
-                PubTime.Text = string.Format("{0:G}", System.Convert.ToDateTime(System.DateTime.Now));
+                PubTime.Text = string.Format("{0:G}", System.DateTime.Now);
 
                 //获取信息项
                 String curColumnItem;
                 curColumnItem = System.Convert.ToString(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + columnID));
 
-                String strTemp;
-                strTemp = curColumnItem;
                 char[] split = new char[] { ',' };
-                string[] strArray = strTemp.Split(split);
+                string[] strArray = curColumnItem.Split(split);
 
                 if (Array.IndexOf(strArray, "1") < 0) IsDis1.Visible = false;
                 if (Array.IndexOf(strArray, "2") < 0) IsDis2.Visible = false;

@@ -68,15 +68,15 @@ namespace renveNia.CMS
             if (!IsPostBack)
             {
                 //获取信息编号
-                int columnID;
-                columnID = renveNia_Function.RequestIsNumber("InfoID");
+                int infoID;
+                infoID = renveNia_Function.RequestIsNumber("InfoID");
 
                 //定义当前ID
                 int curID;
                 curID = 0;
 
                 //读取当前信息
-                SqlDataReader dr = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Info] where [InfoID]=" + columnID);
+                SqlDataReader dr = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select * from [renveNia_Info] where [InfoID]=" + infoID);
                 try
                 {
                     if (dr.Read())
@@ -121,10 +121,8 @@ namespace renveNia.CMS
                 String curColumnItem;
                 curColumnItem = System.Convert.ToString(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnItem] from [renveNia_Column] where [ColumnID]=" + curID));
 
-                String strTemp;
-                strTemp = curColumnItem;
                 char[] split = new char[] { ',' };
-                string[] strArray = strTemp.Split(split);
+                string[] strArray = curColumnItem.Split(split);
 
                 if (Array.IndexOf(strArray, "1") < 0) IsDis1.Visible = false;
                 if (Array.IndexOf(strArray, "2") < 0) IsDis2.Visible = false;

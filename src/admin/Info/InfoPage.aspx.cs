@@ -80,12 +80,11 @@ namespace renveNia.CMS
                 int deleted = 0;
                 string clientIP = renveNia_Function.GetClientIP();
                 string inputer = HttpContext.Current.Request.Cookies["Admin"]["loginEmail"].ToString();
-                string cmdText = string.Concat(new object[] { 
-                    "insert into [renveNia_Info]([ColumnID],[ASpecialID],[IsAudit],[TitleColor],[Title],[InfoPic],[Intro],[Content],[IsComment],[PubTime],[Keywords],[Description],[AddTime],[ViewTime],[CommentTime],[ViewCount],[CommentCount],[ExtLink],[Deleted],[PubIP],[Inputer]) values(", 
-                    columnID, ",'',", isAudit, ",'unknown',@Title,@InfoPic,@Intro,@Content,", 
-                    isComment, ",'", DateTime.Now, "',@Keywords,@Description,'", DateTime.Now, "','", DateTime.Now, "','", DateTime.Now, 
-                    "','',0,0,", deleted, ",@PubIP,@Inputer)"
-                 });
+                string cmdText = 
+                    "insert into [renveNia_Info]([ColumnID],[ASpecialID],[IsAudit],[TitleColor],[Title],[InfoPic],[Intro],[Content],[IsComment],[PubTime],[Keywords],[Description],[AddTime],[ViewTime],[CommentTime],[ViewCount],[CommentCount],[ExtLink],[Deleted],[PubIP],[Inputer]) values(" + 
+                    columnID + ",''," + isAudit + ",'unknown',@Title,@InfoPic,@Intro,@Content," + 
+                    isComment + ",'" + DateTime.Now + "',@Keywords,@Description,'" + DateTime.Now + "','" + DateTime.Now + "','" + DateTime.Now + 
+                    "','',0,0," + deleted + ",@PubIP,@Inputer)";
                 SqlParameter[] parms = new SqlParameter[] {
                     new SqlParameter("@Title", title),
                     new SqlParameter("@InfoPic", infoPic),

@@ -53,7 +53,7 @@ namespace renveNia.CMS
             string mLabelName = renveNia_Function.InputText(LabelName.Text.ToString());
             string mLabelContent = renveNia_Function.InputText(LabelContent.Text.ToString());
 
-            SqlParameter[] mCheckParams = new SqlParameter[] { new SqlParameter("@LabelName", (object)mLabelName ?? "") };
+            SqlParameter[] mCheckParams = new SqlParameter[] { new SqlParameter("@LabelName", mLabelName ?? "") };
             if ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Label] where  [LabelName]=@LabelName and [LabelID]<>" + mID + "", mCheckParams) > 0)
             {
                 Label1.Text = "已经存在标签名称";
@@ -62,7 +62,7 @@ namespace renveNia.CMS
 
             sqlStr = "update [renveNia_Label] set LabelName=@LabelName,LabelContent=@LabelContent where [LabelID]=" + mID;
 
-            SqlParameter[] mSaveParams = new SqlParameter[] { new SqlParameter("@LabelName", (object)mLabelName ?? ""), new SqlParameter("@LabelContent", (object)mLabelContent ?? "") };
+            SqlParameter[] mSaveParams = new SqlParameter[] { new SqlParameter("@LabelName", mLabelName ?? ""), new SqlParameter("@LabelContent", mLabelContent ?? "") };
             renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, sqlStr, mSaveParams);
 
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"修改标签\"操作成功！\\n');window.location.href='LabelShow.aspx';</script>");

@@ -30,8 +30,7 @@ namespace renveNia.CMS
 			string Password=renveNia_Function.MD5(this.Password1.Text.ToString());
 			string Purview="";
 
-			object obj=renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"select count(*) from [renveNia_Admin] where [Email]=@Email",new SqlParameter[]{new SqlParameter("@Email",Email)});
-			if((int)obj>0)
+			if((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"select count(*) from [renveNia_Admin] where [Email]=@Email",new SqlParameter[]{new SqlParameter("@Email",Email)})>0)
 			{
 				Label1.Text="登录邮箱已经存在，你重新输入!";
 				return;
