@@ -34,7 +34,7 @@ namespace renveNia.CMS
             try
             {
                 //取出总行数
-                int i = ((int)(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
+                int PageCount = ((int)(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
                     CommandType.Text, "SELECT count(*) FROM [renveNia_AdvBoard]")) +
                     Page_size - 1) / Page_size;
                 //这句就解决了记录集的分页问题，当然还可以加入排序字段
@@ -83,7 +83,7 @@ namespace renveNia.CMS
                 strAdvertList = strAdvertList + "<table width=\"100%\" border=\"0\" cellspacing=\"0\" cellpadding=\"0\">\n";
                 strAdvertList = strAdvertList + "<tr>\n";
                 strAdvertList = strAdvertList + "<td>&nbsp;&nbsp;&nbsp;选择：&nbsp;<a href=\"javascript:selectAll1()\" >全选</a>&nbsp;&nbsp;<a href=\"javascript:selectAll2()\" >无</a>&nbsp;&nbsp;<a href=\"javascript:selectAll3()\" >反选</a></td>\n";
-                strAdvertList = strAdvertList + "<td  align=\"right\">" + renveNia_Function.PageShow("?", i, currentPage) + "&nbsp;&nbsp;&nbsp;&nbsp;</td>\n";
+                strAdvertList = strAdvertList + "<td  align=\"right\">" + renveNia_Function.PageShow("?", PageCount, currentPage) + "&nbsp;&nbsp;&nbsp;&nbsp;</td>\n";
                 strAdvertList = strAdvertList + "</tr>\n";
                 strAdvertList = strAdvertList + "</table>\n";
                 strAdvertList = strAdvertList + "</td>\n";
@@ -320,10 +320,10 @@ namespace renveNia.CMS
                 else
                 {
                     //移动
-                    int UpAdvertID = 0;
+                    int DownAdvertID = 0;
                     try
                     {
-                        UpAdvertID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
+                        DownAdvertID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
                            CommandType.Text, "select top 1 [AdvertID] from [renveNia_Advert] where " +
                            "[BoardID]=" + intBoardID + " and  [OrderID]>" + intOrderID + " order by [OrderID]");
                     }
@@ -331,14 +331,14 @@ namespace renveNia.CMS
                     {
                     }
 
-                    if (UpAdvertID != 0)
+                    if (DownAdvertID != 0)
                     {
                         //更新数值
-                        int UpOrderID = 0;
+                        int DownOrderID = 0;
                         try
                         {
-                            UpOrderID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
-                            CommandType.Text, "select [OrderID] from [renveNia_Advert] where [AdvertID]=" + UpAdvertID);
+                            DownOrderID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,
+                            CommandType.Text, "select [OrderID] from [renveNia_Advert] where [AdvertID]=" + DownAdvertID);
                         }
                         catch
                         {
@@ -346,11 +346,11 @@ namespace renveNia.CMS
 
                         renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString,
                             CommandType.Text, "update [renveNia_Advert] set [OrderID]=" +
-                            UpOrderID + " where [AdvertID]=" + mAdvertID);
+                            DownOrderID + " where [AdvertID]=" + mAdvertID);
 
                         renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString,
                             CommandType.Text, "update [renveNia_Advert] set [OrderID]=" +
-                            intOrderID + " where [AdvertID]=" + UpAdvertID);
+                            intOrderID + " where [AdvertID]=" + DownAdvertID);
                     }
                     else
                     {
@@ -392,7 +392,7 @@ namespace renveNia.CMS
                         strHtml = strHtmlJs3(mBoardID);
                         break;
                 }
-                JsCreate(strHtml, "/" + "renvenia_adv" + "/" + intShowType + "/", mBoardID + ".js");
+                JsCreate(strHtml, "/renvenia_adv/" + intShowType + "/", mBoardID + ".js");
 
             }
             catch (Exception err)

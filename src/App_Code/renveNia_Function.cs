@@ -141,7 +141,7 @@ namespace renveNia.CMS
         }
 
         //文件大小格式
-        public static string FeileSizeFormat(double mSize)
+        public static string FileSizeFormat(double mSize)
         {
             if (mSize < 1024) { return mSize + " B"; }
             if (mSize < 1024 * 1024) { return (mSize / 1024).ToString("0.00") + " KB"; }
@@ -160,7 +160,7 @@ namespace renveNia.CMS
             string returnStr = "";
             try
             {
-                int CurrentGroup = Convert.ToInt32((CurrentPage + 9)/10);
+                int CurrentGroup = (CurrentPage + 9)/10;
                 int LastPageNum = (CurrentGroup) * 10;
                 int StartPageNum = LastPageNum - 9;
                 

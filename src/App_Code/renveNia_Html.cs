@@ -35,7 +35,7 @@ namespace renveNia.CMS
             {
                 if (String.Compare(HtmlPath, "") != 0)
                 {
-                    System.IO.StreamReader objReader = default(System.IO.StreamReader);
+                    System.IO.StreamReader objReader = null;
                     objReader = new System.IO.StreamReader(HttpContext.Current.Server.MapPath(HtmlPath), System.Text.Encoding.GetEncoding("utf-8"));
                     strHtml = objReader.ReadToEnd();
                     objReader.Close();
@@ -605,20 +605,20 @@ namespace renveNia.CMS
                 string loopOrderBy = "[PubTime] DESC,[InfoID] DESC";
                 if (TagStrPro.Length > 2)
                 {
-                    int loopip = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
-                    if (loopip == 1)
+                    int loopOrderType = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
+                    if (loopOrderType == 1)
                     {
                         loopOrderBy = "[ViewCount] DESC,[InfoID] DESC";
                     }
-                    if (loopip == 2)
+                    if (loopOrderType == 2)
                     {
                         loopOrderBy = "[CommentCount] DESC,[InfoID] DESC";
                     }
-                    if (loopip == 3)
+                    if (loopOrderType == 3)
                     {
                         loopOrderBy = "[IsTop] DESC,[PubTime] DESC,[InfoID] DESC";
                     }
-                    if (loopip == 4)
+                    if (loopOrderType == 4)
                     {
                         loopOrderBy = "[IsElite] DESC,[PubTime] DESC,[InfoID] DESC";
                     }
@@ -724,12 +724,12 @@ namespace renveNia.CMS
                 string loopInfoOrderBy = "[PubTime] DESC,[InfoID] DESC";
                 if (loopInfoTagStrPro.Length > 2)
                 {
-                    int loopInfoip = renveNia_Function.ExportNumber(loopInfoTagStrPro[2].ToString(), 0);
-                    if (loopInfoip == 1)
+                    int loopInfoOrderType = renveNia_Function.ExportNumber(loopInfoTagStrPro[2].ToString(), 0);
+                    if (loopInfoOrderType == 1)
                     {
                         loopInfoOrderBy = "[IsTop] DESC,[PubTime] DESC,[InfoID] DESC";
                     }
-                    if (loopInfoip == 2)
+                    if (loopInfoOrderType == 2)
                     {
                         loopInfoOrderBy = "[TotalPoint] DESC,[InfoID] DESC";
                     }
@@ -1007,12 +1007,12 @@ namespace renveNia.CMS
             try
             {
                 string TagStrIN = "";
-                string comtemplate = "";
+                string msgtemplate = "";
                 TagStrIN = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - TagStr.IndexOf("(") - 1).Trim();
                 string[] TagStrPro = TagStrIN.Split(',');
-                int comnum = renveNia_Function.ExportNumber(TagStrPro[0].ToString(), 10);
+                int msgnum = renveNia_Function.ExportNumber(TagStrPro[0].ToString(), 10);
 
-                comtemplate = TagStr.Substring(TagStr.IndexOf(")") + 2).Replace("{/renvenia:message}", "");
+                msgtemplate = TagStr.Substring(TagStr.IndexOf(")") + 2).Replace("{/renvenia:message}", "");
                 if ((int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select count(*) from [renveNia_Msg] where [IsAudit]=1 ") < 1)
                 {
                     returnStr = returnStr + MsgReplace();
@@ -1020,14 +1020,14 @@ namespace renveNia.CMS
                 }
                 else
                 {
-                    SqlDataReader comReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top " + (comnum) + " * from [renveNia_Msg] where [IsAudit]=1  order by [AddTime] DESC,[MsgID] DESC");
-                    while (comReader.Read())
+                    SqlDataReader msgReader = renveNia_SQLHelper.ExecuteReader(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top " + (msgnum) + " * from [renveNia_Msg] where [IsAudit]=1  order by [AddTime] DESC,[MsgID] DESC");
+                    while (msgReader.Read())
                     {
-                        string retcomStr = MsgReplace(comtemplate, Convert.ToInt32(comReader["MsgID"].ToString()));
-                        returnStr = returnStr + retcomStr;
+                        string retmsgStr = MsgReplace(msgtemplate, Convert.ToInt32(msgReader["MsgID"].ToString()));
+                        returnStr = returnStr + retmsgStr;
                     }
-                    comReader.Close();
-                    comReader.Dispose();
+                    msgReader.Close();
+                    msgReader.Dispose();
                 }
             }
             catch (Exception error)
@@ -1191,12 +1191,12 @@ namespace renveNia.CMS
                 string loopOrderBy = "[PubTime] DESC,[InfoID] DESC";
                 if (TagStrPro.Length > 2)
                 {
-                    int loopip = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
-                    if (loopip == 1)
+                    int loopOrderType = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
+                    if (loopOrderType == 1)
                     {
                         loopOrderBy = "[IsTop] DESC,[PubTime] DESC,[InfoID] DESC";
                     }
-                    if (loopip == 2)
+                    if (loopOrderType == 2)
                     {
                         loopOrderBy = "[TotalPoint] DESC,[InfoID] DESC";
                     }
@@ -1337,12 +1337,12 @@ namespace renveNia.CMS
                 string loopOrderBy = "[PubTime] DESC,[InfoID] DESC";
                 if (TagStrPro.Length > 2)
                 {
-                    int loopip = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
-                    if (loopip == 1)
+                    int loopOrderType = renveNia_Function.ExportNumber(TagStrPro[2].ToString(), 0);
+                    if (loopOrderType == 1)
                     {
                         loopOrderBy = "[IsTop] DESC,[PubTime] DESC,[InfoID] DESC";
                     }
-                    if (loopip == 2)
+                    if (loopOrderType == 2)
                     {
                         loopOrderBy = "[TotalPoint] DESC,[InfoID] DESC";
                     }
@@ -1629,7 +1629,7 @@ namespace renveNia.CMS
                 //close the page url
                 PageURL = "";
 
-                int TemPageCount = System.Convert.ToInt32((CurrentPage + 9) / 10);
+                int TemPageCount = (CurrentPage + 9) / 10;
                 int MaxPageCount = TemPageCount * 10;
                 int MinPageCount = MaxPageCount - 9;
                 if (MinPageCount < 1)
@@ -1717,13 +1717,13 @@ namespace renveNia.CMS
                     int TmColumnID = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select top 1 [ColumnID] from [renveNia_Column] where [ParentID]=" + mFColumnID + " order by [OrderID],[ColumnID]");
                     if (TmColumnID == mColumnID)
                     {
-                        int mFFColumnType = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnType] from [renveNia_Column] where [ColumnID]=" + mFColumnID);
-                        int mFFColumnDepth = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [Depth] from [renveNia_Column] where [ColumnID]=" + mFColumnID);
-                        if (mFFColumnType == 1)
+                        int mFColumnType = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [ColumnType] from [renveNia_Column] where [ColumnID]=" + mFColumnID);
+                        int mFColumnDepth = (int)renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "select [Depth] from [renveNia_Column] where [ColumnID]=" + mFColumnID);
+                        if (mFColumnType == 1)
                         {
                             renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, "update [renveNia_Column] set [VisitURL]=@VisitURL where [ColumnID]=" + mFColumnID, new SqlParameter[] { new SqlParameter("@VisitURL", mVisitURL) });
                         }
-                        if (mFFColumnDepth > 0)
+                        if (mFColumnDepth > 0)
                         {
                             FVisitURL(mFColumnID, mVisitURL);
                         }

@@ -94,10 +94,10 @@ namespace renveNia.CMS
             string returnStr = "";
             try
             {
-                StreamReader dr = null;
-                dr = new StreamReader(HttpContext.Current.Server.MapPath(TemplatePath), Encoding.GetEncoding("utf-8"));
-                returnStr = dr.ReadToEnd();
-                dr.Close();
+                StreamReader sr = null;
+                sr = new StreamReader(HttpContext.Current.Server.MapPath(TemplatePath), Encoding.GetEncoding("utf-8"));
+                returnStr = sr.ReadToEnd();
+                sr.Close();
             }
             catch (Exception ex)
             {
@@ -161,7 +161,7 @@ namespace renveNia.CMS
                     {
                         returnStr += "<tr onmouseover=\"bgColor='#fbf9d0';\" onmouseout=\"bgColor='#FFFFFF';\"  style=\"cursor:pointer;\">\n";
                         returnStr += "<td class=\"t_row\"><a href=\"" + templateDir + file.Name.ToString() + "\" target=\"_blank\">" + file.Name.ToString() + "</a></td>\n";
-                        returnStr += "<td class=\"t_row\">" + renveNia_Function.FeileSizeFormat(Convert.ToDouble(file.Length.ToString())) + "</td>\n";
+                        returnStr += "<td class=\"t_row\">" + renveNia_Function.FileSizeFormat(Convert.ToDouble(file.Length.ToString())) + "</td>\n";
                         returnStr += "<td class=\"t_row\">" + file.LastWriteTime.ToString() + "</td>\n";
                         returnStr += "<td class=\"t_row\" >";
                         returnStr += "[<a href=\"javascript:tGoto();\" onClick=\"javascript:tRedirect('?delFile=" + file.Name.ToString() + "');return false;\" >删除</a>]&nbsp;&nbsp;&nbsp;&nbsp;";
@@ -186,14 +186,14 @@ namespace renveNia.CMS
         /// /★生成模板绑定下拉菜单
         /// </summary>
         /// <param name="selectName">下拉菜单名称</param>
-        /// <param name="currentTemplateType">当前模板</param>
-        public static string TemplateDrop(string selectName, string currentTemplateType)
+        /// <param name="currentTemplate">当前模板</param>
+        public static string TemplateDrop(string selectName, string currentTemplate)
         {
             string returnStr = "";
             try
             {
                 returnStr += "<select name=\"" + selectName + "\" id=\"" + selectName + "\">";
-                if (string.Compare(currentTemplateType, "") == 0)
+                if (string.Compare(currentTemplate, "") == 0)
                 {
                     returnStr += "<option value=\"\" selected=\"selected\">请选择模板文件</option>";
                 }
@@ -210,7 +210,7 @@ namespace renveNia.CMS
                     string extension = file.Name.Substring(file.Name.LastIndexOf('.') + 1, file.Name.Length - file.Name.LastIndexOf('.') - 1);
                     if (string.Compare(extension, "html") == 0 | string.Compare(extension, "htm") == 0 | string.Compare(extension, "shtml") == 0)//只显示html格式的文件
                     {
-                        if (string.Compare(templateDir + file.Name.ToString(), currentTemplateType) == 0)
+                        if (string.Compare(templateDir + file.Name.ToString(), currentTemplate) == 0)
                         {
                             returnStr += "<option value=\"" + templateDir + file.Name.ToString() + "\" selected=\"selected\">" + file.Name.ToString() + "</option>";
                         }

@@ -427,7 +427,7 @@ namespace renveNia.CMS
 				int TitleLen = 0;
 				if (StrOut.Length>1)
 				{
-					TitleLen = Convert.ToInt32(renveNia_Function.ExportNumber(StrOut[1].ToString(),0));
+					TitleLen = renveNia_Function.ExportNumber(StrOut[1].ToString(),0);
 				}
 
 				//开始循环
@@ -489,17 +489,17 @@ namespace renveNia.CMS
 
 		private static int GetCountNum(string mKeyword)
 		{
-			int tmpPageCount = 1;
+			int tmpCount = 1;
 			try
 			{
-				tmpPageCount = System.Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"SELECT count(*) FROM [renveNia_Info] where  "+SearchWhereSum(mKeyword),null));
+				tmpCount = System.Convert.ToInt32(renveNia_SQLHelper.ExecuteScalar(renveNia_SQLHelper.DbConnectionString,CommandType.Text,"SELECT count(*) FROM [renveNia_Info] where  "+SearchWhereSum(mKeyword),null));
 			}
 			catch(Exception ex)
 			{
 				HttpContext.Current.Response.Write("Search_B07<br/>"+ex.Message);
 				HttpContext.Current.Response.End();
 			}
-			return tmpPageCount;
+			return tmpCount;
 		}
 
 		public static string GetListColumnID()
