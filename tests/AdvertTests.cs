@@ -7,7 +7,7 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // Job 21: advert boards and adverts, begun behind the trial check; each change rewrites /renvenia_adv/<ShowType>/<BoardID>.js.
+    // Advert boards and adverts, begun behind the trial check; each change rewrites /renvenia_adv/<ShowType>/<BoardID>.js.
     public class AdvertTests : IClassFixture<Site>
     {
         private readonly Site _site;

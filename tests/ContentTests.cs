@@ -7,7 +7,7 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // Jobs 14-17: columns, articles, specials and labels in the administration, begun behind the trial check.
+    // Columns, articles, specials and labels in the administration, begun behind the trial check.
     public class ContentTests : IClassFixture<Site>
     {
         private readonly Site _site;

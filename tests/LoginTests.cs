@@ -8,7 +8,7 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // Job 10 (login) through the real pipeline, the trial check, and jobs 11-13 (frame, home, logout, session checks, password).
+    // The login through the real pipeline, the trial check, then the frame, home, logout, session checks and password.
     public class LoginTests : IClassFixture<Site>
     {
         private readonly Site _site;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // Jobs 18-20: templates, comments and the guestbook in the administration, begun behind the trial check.
+    // Templates, comments and the guestbook in the administration, begun behind the trial check.
     public class ManageTests : IClassFixture<Site>
     {
         private readonly Site _site;

@@ -8,13 +8,13 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // The public site: publishing (job 1) and the pages a visitor reaches (jobs 2-9).
+    // The public site: publishing and the pages a visitor reaches.
     public class PublicTests : IClassFixture<Site>
     {
         private readonly Site _site;
         public PublicTests(Site site) { _site = site; }
 
-        // ---- Job 1: publishing ----
+        // ---- publishing ----
 
         [Fact]
         public void Publish_WritesArticleColumnSpecialAndIndexPages()
@@ -93,7 +93,7 @@ namespace renveNia.CMS.Tests
             Assert.False(_site.Exists("/tags/index_3.html"));
         }
 
-        // ---- Job 2: search ----
+        // ---- search ----
 
         [Fact]
         public void Search_ShowsResultsAndCountsKeyword()
@@ -148,7 +148,7 @@ namespace renveNia.CMS.Tests
             Assert.Contains("<span>1</span><a href=\"Search.aspx?keyword=Zebra&page=2\">2</a>", p.Body);
         }
 
-        // ---- Job 3: comments ----
+        // ---- comments ----
 
         [Fact]
         public void Comment_IsStoredCountedAndPublished()
@@ -197,7 +197,7 @@ namespace renveNia.CMS.Tests
             Assert.Equal(new string('x', 200), _site.Scalar("select [Content] from [renveNia_Comment] where [InfoID]=" + id));
         }
 
-        // ---- Job 4: guestbook ----
+        // ---- guestbook ----
 
         [Fact]
         public void Message_IsStoredForAuditAndPageRegenerated()
@@ -224,7 +224,7 @@ namespace renveNia.CMS.Tests
             Assert.Contains("href='/?", _site.Host.Request("POST", "/common/MsgSave.aspx", "id=" + id, form + "http://www.example.com/").Body);
         }
 
-        // ---- Jobs 5 and 6: counters ----
+        // ---- counters ----
 
         [Fact]
         public void ViewCount_ShowsAndCountsOnlyWithTj()
@@ -245,7 +245,7 @@ namespace renveNia.CMS.Tests
             Assert.Equal("document.write(\"7\");", _site.Host.Request("GET", "/common/CommentCount.aspx", "ID=" + id, null).Body);
         }
 
-        // ---- Job 7: captcha ----
+        // ---- captcha ----
 
         [Fact]
         public void SecurityCode_SendsGifAndKeepsCodeInSession()
@@ -271,7 +271,7 @@ namespace renveNia.CMS.Tests
             Assert.NotEqual(c1.Body.Substring(0, 5), c2.Body.Substring(0, 5));
         }
 
-        // ---- Job 8: download ----
+        // ---- download ----
 
         [Fact]
         public void LoadFile_SendsWholeFileAndRanges()
@@ -297,7 +297,7 @@ namespace renveNia.CMS.Tests
             Assert.DoesNotContain("DbConnection", r.Body);
         }
 
-        // ---- Job 9: home page refresh ----
+        // ---- home page refresh ----
 
         [Fact]
         public void IndexUpdate_RegeneratesOnlyWhenOlderThanAnHour()

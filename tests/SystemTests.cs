@@ -9,7 +9,7 @@ using Xunit;
 
 namespace renveNia.CMS.Tests
 {
-    // Jobs 22-24: site settings, backups and accounts, begun behind the trial check.
+    // Site settings, backups and accounts, begun behind the trial check.
     public class SystemTests : IClassFixture<Site>
     {
         private readonly Site _site;
