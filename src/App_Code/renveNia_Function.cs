@@ -128,6 +128,12 @@ namespace renveNia.CMS
             return Path.GetFullPath(HttpContext.Current.Server.MapPath(mFolder + mName)).StartsWith(Path.GetFullPath(HttpContext.Current.Server.MapPath(mFolder)));
         }
 
+        //返回地址只限本站路径，其它一律回到首页
+        public static string LocalURL(string mURL)
+        {
+            return !mURL.StartsWith("/") || mURL.StartsWith("//") || mURL.StartsWith("/\\") ? "/" : mURL;
+        }
+
         //按当前时间生成不重复的文件名，保留扩展名
         public static string GetDateName(string mFileName)
         {

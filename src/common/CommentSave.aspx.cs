@@ -66,12 +66,8 @@ namespace renveNia.CMS
             renveNia_SQLHelper.ExecuteNonQuery(renveNia_SQLHelper.DbConnectionString, CommandType.Text, updateText, null);
             renveNia_Html.HtmlInfo(infoID);
             //返回地址只限本站路径，并按JavaScript字符串转义
-            if (!returnURL.StartsWith("/") || returnURL.StartsWith("//") || returnURL.StartsWith("/\\"))
-            {
-                returnURL = "/";
-            }
             Random random = new Random();
-            base.Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(returnURL) + "?" + random.Next().ToString() + "';</script>");
+            base.Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(renveNia_Function.LocalURL(returnURL)) + "?" + random.Next().ToString() + "';</script>");
             base.Response.End();
         }
     }
